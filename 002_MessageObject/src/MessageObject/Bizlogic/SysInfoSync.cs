@@ -1,0 +1,50 @@
+using System;
+using log4net;
+using Newtonsoft.Json;
+using MessageObject.Helpers;
+using Newtonsoft.Json.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using HttpRequests;
+
+using Application = System.Windows.Forms.Application;
+using Newtonsoft.Json;
+namespace MessageObject.Bizlogic
+{
+    /// <summary>
+    /// Pulls system settings for the current product from the server and writes them into the local
+    /// configuration.
+    /// </summary>
+    public class SysInfoSync
+    {
+		/// <summary>
+		/// The object parameter matches a thread-pool or timer callback and is not used.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void InitSys(object state)
+		{
+			// Any failure in the request, JSON parsing or the settings update is logged and
+			// swallowed, so the old settings stay.
+			try
+			{
+				string product_NAME_EN = DetectionContext.Instance.PRODUCT_NAME_EN;
+				HttpRequestClient client = new HttpRequestClient();
+				client.SetUrl(StringLookup.StringTable.N5b4i3QKVl(5348));
+				client.SetMethod(HttpVerbs.HttpMethod.POST);
+				client.SetBody(StringLookup.StringTable.N5b4i3QKVl(5472) + product_NAME_EN + StringLookup.StringTable.N5b4i3QKVl(5626));
+				string json = client.Send();
+				JObject jobject = JObject.Parse(json);
+				// The cast throws when the named member is missing or not an object, which lands
+				// in the catch.
+				JObject jobject2 = (JObject)jobject[StringLookup.StringTable.N5b4i3QKVl(5640)];
+				DetectionContext.UpdateIniByBQ(jobject2);
+			}
+			catch (Exception ex)
+			{
+				SysInfoSync.logger.Error(StringLookup.StringTable.N5b4i3QKVl(5660), ex);
+			}
+		}
+
+		protected static readonly log4net.ILog logger = log4net.LogManager.GetLogger(StringLookup.StringTable.N5b4i3QKVl(5678));
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Text;
+using MessageObject.DateBean;
+using Newtonsoft.Json;
+using MessageObject.Helpers;
+
+namespace MessageObject
+{
+    public class CommitData
+    {
+        public static void CollectData(CommitDataEnity content)
+        {
+            string commitData = JsonConvert.SerializeObject(content);
+            string commitData_md5 = TripleDES.GetMD5(commitData);
+            Guid key = Guid.NewGuid();
+            string ss = Encoding.UTF8.GetString(GuidEncoding.GuidTokenEncoder.EncodeToToken(key, 255));
+            string mm = GuidEncoding.GuidTokenEncoder.GuidToBase64(key);
+            string commitData_new = TripleDES.Encrypt3DES(commitData, ss);
+            string postData = "data=" + commitData_new + "&p1=" + commitData_md5 + "&p2=" + mm + "&p3=1";
+            CertRest.DoCommitData(postData);
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Net;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace MessageObject.Helpers
+{
+    public class WebDownload
+    {
+		/// <summary>
+		/// Returns true only when the body was saved in full within the time limit and the content
+		/// type has not the excluded prefix.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool DownLoad(string Url, string FileName)
+		{
+			bool result = false;
+			WebResponse webResponse = null;
+			try
+			{
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(Url);
+				webResponse = httpWebRequest.GetResponse();
+				webResponse.GetResponseStream();
+				// Responses whose content type starts with this prefix are not saved and return
+				// false.
+				if (!webResponse.ContentType.ToLower().StartsWith(StringLookup.StringTable.N5b4i3QKVl(5728)))
+				{
+					result = WebDownload.SaveResponse(webResponse, FileName);
+				}
+				return result;
+			}
+			catch (Exception ex)
+			{
+			}
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static bool SaveResponse(WebResponse webResponse, string savefile)
+		{
+			DateTime now = DateTime.Now;
+			bool result = true;
+			byte[] buffer = new byte[1024];
+			// The old file is deleted first, so a failed download leaves a partial file or none.
+			if (File.Exists(savefile))
+			{
+				File.Delete(savefile);
+			}
+			Stream stream = File.Create(savefile);
+			Stream responseStream = webResponse.GetResponseStream();
+			try
+			{
+				int num;
+				do
+				{
+					num = responseStream.Read(buffer, 0, buffer.Length);
+					if (num > 0)
+					{
+						stream.Write(buffer, 0, num);
+					}
+					DateTime now2 = DateTime.Now;
+					TimeSpan timeSpan = now2 - now;
+					double totalSeconds = timeSpan.TotalSeconds;
+					// Stops after about eight seconds total, leaving a partial file and returning
+					// false.
+					if (Math.Round(totalSeconds, 2) > 8.0)
+					{
+						result = false;
+						break;
+					}
+				}
+				while (num > 0);
+			}
+			catch
+			{
+				result = false;
+			}
+			finally
+			{
+				stream.Close();
+				responseStream.Close();
+			}
+			return result;
+		}
+    }
+}
