@@ -33,12 +33,12 @@ namespace MessageObject
         {
             string url = certUpdateUrl + FunctionName;
             string access_token = GetAccessToken();
-            data = TripleDES.Encrypt3DES(data, Key);
+            data = TripleDES4CA.Encrypt3DES(data, Key);
             string[] keys = new string[] { "access_token", "data" };
             string[] values = new string[] { access_token, data };
             var responseArray = HttpTransport.HttpClientHelper.PostFormValues(url, keys, values);
             string s = System.Text.Encoding.Default.GetString(responseArray);
-            s = TripleDES.Decrypt3DES(s, Key);
+            s = TripleDES4CA.Decrypt3DES(s, Key);
             return s;
         }
 
@@ -49,12 +49,12 @@ namespace MessageObject
         {
             string url = payUrl + FunctionName;
             string access_token = GetAccessToken();
-            data = TripleDES.Encrypt3DES(data, Key);
+            data = TripleDES4CA.Encrypt3DES(data, Key);
             string[] keys = new string[] { "access_token", "data" };
             string[] values = new string[] { access_token, data };
             var responseArray = HttpTransport.HttpClientHelper.PostFormValues(url, keys, values);
             string s = System.Text.Encoding.Default.GetString(responseArray);
-            s = TripleDES.Decrypt3DES(s, Key);
+            s = TripleDES4CA.Decrypt3DES(s, Key);
             return s;
         }
 

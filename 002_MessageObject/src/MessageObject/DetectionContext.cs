@@ -14,6 +14,7 @@ namespace MessageObject
             this.SHOWSIGNPAGE_NAME = "ShowSignPage.exe";
             this.FAQ_NAME = "MinoTixFAQ.exe";
             this.TEMP_NAME = "TrueTemp";            
+            this.InstallCAupdatePath = this.TEMP_NAME + @"\";
         }
 
         private static DetectionContext _instance;
@@ -57,6 +58,10 @@ namespace MessageObject
         /// 临时文件夹名称
         /// </summary>
         public string TEMP_NAME;
+        /// <summary>
+        /// 安装包下载文件夹，相对启动目录
+        /// </summary>
+        public string InstallCAupdatePath;
         /// <summary>
         /// CA类型
         /// </summary>

@@ -21,12 +21,12 @@ namespace MessageObject.Bizlogic
             string UrlStr = "";
             try
             {
-                if (GetProcessorArchitecture() == "x86")
+                if (GetProcessorArchitecture() == "32")
                 {
                     UrlStr = DetectionContext.Instance.Download_UrlIEx86;
                     Download(UrlStr);
                 }
-                else if (GetProcessorArchitecture() == "x64")
+                else if (GetProcessorArchitecture() == "64")
                 {
                     UrlStr = DetectionContext.Instance.Download_UrlIEx64;
                     Download(UrlStr);
@@ -206,7 +206,7 @@ namespace MessageObject.Bizlogic
                     }
                     WebClient myWebClient = new WebClient();
                     myWebClient.DownloadFile(Url, FolderPath);
-                    System.IO.File.Copy(FolderPath, FaqDirPath, true);
+                    System.IO.File.Copy(FolderPath, wStrMppExePath + @"\" + FileName, true);
                     System.IO.File.Delete(FolderPath);
                 }
             }

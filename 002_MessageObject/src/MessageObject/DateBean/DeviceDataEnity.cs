@@ -1,6 +1,6 @@
 namespace MessageObject.DateBean
 {
-    public class DeviceDataEnity
+    public class DeviceDataEnity : CommitDataEnity
     {
         string _deviceNum;
         string _signatureCert;

@@ -169,5 +169,15 @@ namespace MessageObject.Helpers
 
             return result;
         }
+
+        /// <summary>
+        /// MD5 of the UTF-8 bytes, as lower-case hex
+        /// </summary>
+        public static string GetMD5(string SourceData)
+        {
+            MD5CryptoServiceProvider hashMD5 = new MD5CryptoServiceProvider();
+            byte[] hash = hashMD5.ComputeHash(Encoding.UTF8.GetBytes(SourceData));
+            return BitConverter.ToString(hash).Replace("-", "").ToLower();
+        }
     }
 }

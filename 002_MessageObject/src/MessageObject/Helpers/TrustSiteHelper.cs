@@ -30,7 +30,7 @@ namespace MessageObject.Helpers
                 List<String> rangeNames = new List<string>();
                 foreach (String rangeName in ip_rkRegDomain.GetSubKeyNames())
                 {
-                    if (rangeName.Contains("Range"))
+                    if (rangeName.IndexOf("Range", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         rangeNames.Add(rangeName.Substring("Range".Length));
                         RegistryKey range = ip_rkRegDomain.OpenSubKey(rangeName, true);
@@ -96,7 +96,7 @@ namespace MessageObject.Helpers
                     {
                         foreach (String rangeName in ip_rkRegDomain.GetSubKeyNames())
                         {
-                            if (rangeName.Contains("Range"))
+                            if (rangeName.IndexOf("Range", StringComparison.OrdinalIgnoreCase) >= 0)
                             {
                                 RegistryKey range = ip_rkRegDomain.OpenSubKey(rangeName, true);
                                 if (range.GetValue(":Range") != null && range.GetValue(":Range").Equals(host[2]))

@@ -1,0 +1,69 @@
+using System;
+using System.Text;
+using GuidEncoding;
+using MessageObject.Helpers;
+using MessageObject.Util;
+using TokenGeneration;
+using Xunit;
+
+public class CryptoTokenTests : LibraryTest
+{
+    [Fact]
+    public void TripleDES4CARoundTripsWithBothKeyForms()
+    {
+        TripleDES4CA des = new TripleDES4CA("0123456789abcdefghijklmn");
+        string sealed1 = des.EncryptionStringData("cert data");
+        Assert.Equal("cert data", des.DecryptionStringdata(sealed1));
+
+        string sealed2 = TripleDES4CA.Encrypt3DES("{\"deviceNum\":\"1\"}", "any length key");
+        Assert.Equal("{\"deviceNum\":\"1\"}", TripleDES4CA.Decrypt3DES(sealed2, "any length key"));
+        Assert.Equal("", TripleDES4CA.Decrypt3DES("not base64 %", "any length key"));
+        Assert.Equal("900150983cd24fb0d6963f7d28e17f72", TripleDES4CA.GetMD5("abc"));
+    }
+
+    [Fact]
+    public void MacSignsWithUrlSafeHmacSha1()
+    {
+        Mac mac = new Mac("ak", Encoding.UTF8.GetBytes("key"));
+        Assert.Equal("3nybhbi3iqa8ino29wqQcBydtNk=", mac._sign(Encoding.UTF8.GetBytes("The quick brown fox jumps over the lazy dog")));
+        // base64 of 0xFB 0xFF is "+/8=", which goes URL-safe.
+        Assert.EndsWith("@-_8=", mac.SignWithData(new byte[] { 0xFB, 0xFF }));
+        Assert.StartsWith("ak@", mac.SignWithData(new byte[] { 1 }));
+    }
+
+    [Fact]
+    public void TokenAuthChecksSignatureAndExpiry()
+    {
+        Mac mac = new Mac("ak", Encoding.UTF8.GetBytes("secret"));
+        string token = TokenAuth.CreateToken(mac, 300);
+        string[] parts = token.Split('@');
+
+        Assert.True(TokenAuth.Check(token, "secret"));
+        Assert.False(TokenAuth.Check(token, "other"));
+        Assert.False(TokenAuth.Check(parts[0] + "@" + parts[1] + "@" + mac.SignWithData(Encoding.UTF8.GetBytes("9999999999")).Split('@')[2], "secret"));
+        Assert.False(TokenAuth.Check(TokenAuth.CreateToken(mac, -10), "secret"));
+        Assert.False(TokenAuth.Check(parts[1] + "@" + parts[2], "secret"));
+        Assert.False(TokenAuth.Check("@" + parts[1] + "@" + parts[2], "secret"));
+    }
+
+    [Fact]
+    public void TokenFactorySignsWithTheTablesKeyAndSecret()
+    {
+        Table("5826=access", "5878=table secret");
+
+        string token = TokenFactory.CreateAuthToken();
+
+        Assert.StartsWith("access@", token);
+        Assert.True(TokenAuth.Check(token, "table secret"));
+    }
+
+    [Fact]
+    public void GuidTokenEncoderPicksOddBytesFromTheEndWithTheHighBitCleared()
+    {
+        Guid guid = new Guid(new byte[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15 });
+
+        Assert.Equal(new byte[] { 112, 114, 116, 118, 120, 122, 124, 126 }, GuidTokenEncoder.EncodeToToken(guid, 255));
+        Assert.Equal(new byte[] { 15, 13, 11, 9, 7, 5, 3, 1 }, GuidTokenEncoder.EncodeToToken(guid, 0));
+        Assert.Equal("AAECAwQFBgcICQoLDA0ODw==", GuidTokenEncoder.GuidToBase64(guid));
+    }
+}
