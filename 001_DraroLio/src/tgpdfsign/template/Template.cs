@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using DraroLio.zalbenix.util;
-using TGTextSharp.text;
-using TGTextSharp.text.pdf;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {
@@ -344,7 +344,8 @@ namespace DraroLio.tgpdfsign.template
             {
                 Document document = new Document(pageSize);
 
-                PdfWriter.GetInstance(document, new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write));
+                System.IO.FileStream pdfStream = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                PdfWriter.GetInstance(document, pdfStream);
                 document.Open();
                 if (tables != null)
                 {
@@ -362,8 +363,10 @@ namespace DraroLio.tgpdfsign.template
                     }
                 }
                 
-                // The document must be closed before AddImage reopens the file for stamping.
+                // The document and its file must be closed before AddImage reopens the file for
+                // stamping; closing the document leaves the stream open.
                 document.Close();
+                pdfStream.Close();
                 if (AddImage(filePath) > 0)
                 {
                     return 5015;

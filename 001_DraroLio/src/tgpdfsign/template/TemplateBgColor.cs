@@ -1,4 +1,4 @@
-using TGTextSharp.text;
+using iTextSharp.text;
 
 namespace DraroLio.tgpdfsign.template
 {
@@ -34,43 +34,43 @@ namespace DraroLio.tgpdfsign.template
             switch (color)
             {
                 case 1:
-                    bgColor = BaseColor.LIGHT_GRAY;
+                    bgColor = BaseColor.LightGray;
                     break;
                 case 2:
-                    bgColor = BaseColor.GRAY;
+                    bgColor = BaseColor.Gray;
                     break;
                 case 3:
-                    bgColor = BaseColor.DARK_GRAY;
+                    bgColor = BaseColor.DarkGray;
                     break;
                 case 4:
-                    bgColor = BaseColor.BLACK;
+                    bgColor = BaseColor.Black;
                     break;
                 case 5:
-                    bgColor = BaseColor.RED;
+                    bgColor = BaseColor.Red;
                     break;
                 case 6:
-                    bgColor = BaseColor.PINK;
+                    bgColor = BaseColor.Pink;
                     break;
                 case 7:
-                    bgColor = BaseColor.ORANGE;
+                    bgColor = BaseColor.Orange;
                     break;
                 case 8:
-                    bgColor = BaseColor.YELLOW;
+                    bgColor = BaseColor.Yellow;
                     break;
                 case 9:
-                    bgColor = BaseColor.GREEN;
+                    bgColor = BaseColor.Green;
                     break;
                 case 10:
-                    bgColor = BaseColor.MAGENTA;
+                    bgColor = BaseColor.Magenta;
                     break;
                 case 11:
-                    bgColor = BaseColor.CYAN;
+                    bgColor = BaseColor.Cyan;
                     break;
                 case 12:
-                    bgColor = BaseColor.BLUE;
+                    bgColor = BaseColor.Blue;
                     break;
                 default:
-                    bgColor = BaseColor.WHITE;
+                    bgColor = BaseColor.White;
                     break;
             }
             return 0;

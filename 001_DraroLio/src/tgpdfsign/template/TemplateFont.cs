@@ -1,5 +1,5 @@
-using TGTextSharp.text;
-using TGTextSharp.text.pdf;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {

@@ -4,7 +4,7 @@ using System.Drawing.Imaging;
 using System.Resources;
 using System.Xml;
 using DraroLio.zalbenix.util;
-using TGTextSharp.text.pdf;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {
@@ -101,7 +101,9 @@ namespace DraroLio.tgpdfsign.template
             // name with no dot throws.
             string imgName = name.Substring(0, name.LastIndexOf('.'));
             Bitmap imgBitMap = (Bitmap)rm.GetObject(imgName, Properties.Resources.Culture);
-            TGTextSharp.text.Image img = TGTextSharp.text.Image.GetInstance(imgBitMap, System.Drawing.Imaging.ImageFormat.Png);
+            System.IO.MemoryStream png = new System.IO.MemoryStream();
+            imgBitMap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(png.ToArray());
             img.Alignment = align;
             img.ScaleAbsolute(width, height);
             // The position is in PDF points from the bottom-left corner of the page.

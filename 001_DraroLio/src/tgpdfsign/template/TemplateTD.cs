@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Xml;
 using DraroLio.zalbenix.util;
-using TGTextSharp.text;
-using TGTextSharp.text.pdf;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {

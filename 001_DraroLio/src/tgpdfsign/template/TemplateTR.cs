@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using DraroLio.zalbenix.util;
-using TGTextSharp.text;
-using TGTextSharp.text.pdf;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using DraroLio.zalbenix.util;
-using TGTextSharp.text;
-using TGTextSharp.text.pdf;
+using iTextSharp.text;
+using iTextSharp.text.pdf;
 
 namespace DraroLio.tgpdfsign.template
 {
@@ -30,12 +30,12 @@ namespace DraroLio.tgpdfsign.template
         {
             // Cells align to the bottom unless a template says otherwise; the table takes 100%
             // width, 4 columns and 15 pt of space before.
-            vAlign = TGTextSharp.text.Element.ALIGN_BOTTOM;
+            vAlign = iTextSharp.text.Element.ALIGN_BOTTOM;
             width = 100.0f;
             column = 4;
             spaceBefore = 15;
             spaceAfter = 0;
-            bgColor = new TemplateBgColor(BaseColor.WHITE);
+            bgColor = new TemplateBgColor(BaseColor.White);
         }
 
         /// <summary>
