@@ -34,5 +34,13 @@ namespace DraroLio.tgpdfsign.config
         /// A file that the call names does not exist.
         /// </summary>
         public const int FILE_NOT_EXIST = 5202;
+        /// <summary>
+        /// LibreOffice did not turn the document into a PDF.
+        /// </summary>
+        public const int CONVERT_ERROR = 5203;
+        /// <summary>
+        /// A PDF could not be read, signed or written.
+        /// </summary>
+        public const int PDF_ERROR = 5204;
     }
 }

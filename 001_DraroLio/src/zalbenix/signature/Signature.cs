@@ -55,6 +55,14 @@ namespace DraroLio.zalbenix.signature
             }
         }
 
+        public string SealData
+        {
+            get
+            {
+                return this.sealData;
+            }
+        }
+
         public string CertB64
         {
             set
