@@ -140,7 +140,7 @@ class Program
         using (Bitmap bitmap = new Bitmap(120, 120))
         using (Graphics graphics = Graphics.FromImage(bitmap))
         using (Pen pen = new Pen(Color.Red, 5))
-        using (Font font = new Font(FontFamily.GenericSansSerif, 11, FontStyle.Bold))
+        using (Font font = new Font(FontFamily.GenericSansSerif, 9, FontStyle.Bold))
         using (MemoryStream png = new MemoryStream())
         {
             graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
@@ -176,9 +176,9 @@ class Program
         string method = path.Substring(path.IndexOf('!') + 1).Replace(".xml", "");
         StringBuilder output = new StringBuilder();
         int retcode = Handle(method, request, output);
+        Console.WriteLine(path + " -> " + retcode);
         Reply(context, 200, "text/xml; charset=UTF-8", Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><outDatas><retcode>"
             + retcode + "</retcode>" + output + "</outDatas>"));
-        Console.WriteLine(path + " -> " + retcode);
     }
 
     static void Reply(HttpListenerContext context, int status, string type, byte[] body)
@@ -355,7 +355,6 @@ class Program
         TimeStampTokenGenerator tokens = new TimeStampTokenGenerator(tsaKeys.Private, tsaCert, Org.BouncyCastle.Asn1.Nist.NistObjectIdentifiers.IdSha256.Id, "1.2.3.4.1");
         tokens.SetCertificates(CollectionUtilities.CreateStore(new[] { tsaCert }));
         TimeStampResponseGenerator responses = new TimeStampResponseGenerator(tokens, TspAlgorithms.Allowed);
-        Console.WriteLine("/tsa -> token");
         return responses.Generate(request, BigInteger.ValueOf(DateTime.UtcNow.Ticks), DateTime.UtcNow).GetEncoded();
     }
 }

@@ -12,12 +12,15 @@ using Xunit;
 // The control's settings are process-wide, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class TGPdfSignTests : IDisposable
+/// <summary>
+/// A new control for each test, a folder for its files, and the settings put back after.
+/// </summary>
+public abstract class ControlTest : IDisposable
 {
     protected readonly string Dir = Path.Combine(Path.GetTempPath(), "tgpdfsign-test-" + Guid.NewGuid().ToString("N"));
     protected readonly TGPdfSign Control = new TGPdfSign();
 
-    public TGPdfSignTests()
+    protected ControlTest()
     {
         Directory.CreateDirectory(Dir);
     }
@@ -36,6 +39,10 @@ public class TGPdfSignTests : IDisposable
             return string.Join(" ", document.GetPage(page).GetWords().Select(w => w.Text));
         }
     }
+}
+
+public class TGPdfSignTests : ControlTest
+{
 
     [Fact]
     public void Convert2PDFJsonRendersTheTemplateWithTheData()
