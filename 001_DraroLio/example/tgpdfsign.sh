@@ -6,4 +6,4 @@ set -e
 here=$(cd "$(dirname "$0")" && pwd)
 mkdir -p C:/Windows/Fonts
 ln -sf /usr/share/fonts/truetype/wqy/wqy-zenhei.ttc C:/Windows/Fonts/simsun.ttc
-MONO_IOMAP=all exec mono "$here/bin/Debug/net48/DraroLio.Example.exe" "$@"
+TEMP=${TEMP:-/tmp} MONO_IOMAP=all exec mono "$here/bin/Debug/net48/DraroLio.Example.exe" "$@"

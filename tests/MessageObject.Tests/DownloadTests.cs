@@ -84,9 +84,7 @@ public class DownloadTests : LibraryTest
     public void StartCAClientStartsTheCspClientWhenItIsNotRunning()
     {
         string marker = Path.Combine(Temp, "client-ran");
-        string script = Path.Combine(Temp, "client.sh");
-        File.WriteAllText(script, "#!/bin/sh\ntouch " + marker + "\n");
-        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        string script = MarkerScript(marker);
         DetectionContext.Instance.CSPName = "mo-test-not-running";
         DetectionContext.Instance.CAClientPath = script;
 

@@ -63,9 +63,7 @@ public class RegistryTests : LibraryTest
     public void StartCADriverRunsTheInstallerThatTheRegistryNames()
     {
         string marker = Path.Combine(Temp, "driver-ran");
-        string script = Path.Combine(Temp, "driver.sh");
-        File.WriteAllText(script, "#!/bin/sh\ntouch " + marker + "\n");
-        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        string script = MarkerScript(marker);
         RegistryKey uninstall = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Uninstall\");
         uninstall.SetValue("mo-test-csp", script);
         DetectionContext.Instance.CSPName = "mo-test-csp";

@@ -79,6 +79,15 @@ public abstract class LibraryTest : IDisposable
         return url;
     }
 
+    /// <summary>A program that makes the marker file when it runs.</summary>
+    protected string MarkerScript(string marker)
+    {
+        string script = marker + ".sh";
+        File.WriteAllText(script, "#!/bin/sh\ntouch " + marker + "\n");
+        System.Diagnostics.Process.Start("chmod", "+x " + script).WaitForExit();
+        return script;
+    }
+
     /// <summary>Waits up to ten seconds for a file that another process writes.</summary>
     protected static bool WaitFor(string path)
     {
