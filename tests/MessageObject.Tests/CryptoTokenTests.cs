@@ -1,6 +1,10 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using GuidEncoding;
+using MessageObject;
+using MessageObject.DateBean;
 using MessageObject.Helpers;
 using MessageObject.Util;
 using TokenGeneration;
@@ -65,5 +69,30 @@ public class CryptoTokenTests : LibraryTest
         Assert.Equal(new byte[] { 112, 114, 116, 118, 120, 122, 124, 126 }, GuidTokenEncoder.EncodeToToken(guid, 255));
         Assert.Equal(new byte[] { 15, 13, 11, 9, 7, 5, 3, 1 }, GuidTokenEncoder.EncodeToToken(guid, 0));
         Assert.Equal("AAECAwQFBgcICQoLDA0ODw==", GuidTokenEncoder.GuidToBase64(guid));
+    }
+
+    private static string Field(string posted, string name)
+    {
+        return posted.Split(' ')[2].Split('&').Select(p => p.Split(new[] { '=' }, 2)).First(p => p[0] == name)[1];
+    }
+
+    [Fact]
+    public void CertRestPostsTokenAndSealedDataAndCommitDataSealsWithTheKeyInP2()
+    {
+        FieldInfo certRest(string name) => typeof(CertRest).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
+        string key = (string)certRest("Key").GetValue(null);
+        certRest("certUpdateUrl").SetValue(null, Serve(200, "text/plain", TripleDES4CA.Encrypt3DES("{\"code\":\"0\"}", key), out var update));
+
+        Assert.Equal("{\"code\":\"0\"}", CertRest.DoCertUpdate("updateCert", "{\"sn\":\"01AB\"}"));
+        Assert.True(TokenAuth.Check(Uri.UnescapeDataString(Field(update.Result, "access_token")), "<APP_SECRET>"));
+        Assert.Equal("{\"sn\":\"01AB\"}", TripleDES4CA.Decrypt3DES(Uri.UnescapeDataString(Field(update.Result, "data")), key));
+
+        certRest("commitDataUrl").SetValue(null, Serve(200, "text/plain", "", out var commit));
+        CommitData.CollectData(new DeviceDataEnity { deviceNum = "D1", dogNum = "G2" });
+        string text = TripleDES4CA.Decrypt3DES(Field(commit.Result, "data"),
+            Encoding.UTF8.GetString(GuidTokenEncoder.EncodeToToken(new Guid(Convert.FromBase64String(Field(commit.Result, "p2"))), 255)));
+        Assert.Contains("\"deviceNum\":\"D1\",\"signatureCert\":null,\"dogNum\":\"G2\"", text);
+        Assert.Equal(TripleDES4CA.GetMD5(text), Field(commit.Result, "p1"));
+        Assert.Equal("1", Field(commit.Result, "p3"));
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Windows.Forms;
 using HttpRequests;
 using ICSharpCode.SharpZipLib.Zip;
@@ -78,6 +79,24 @@ public class DownloadTests : LibraryTest
         Assert.True(DownloadSetup.UnZip(zip, Path.Combine(Temp, "out"), "driver.zip"));
         Assert.Equal(new byte[] { 77, 90, 1, 2 }, File.ReadAllBytes(Path.Combine(Temp, "out", "driver.exe")));
         Assert.False(DownloadSetup.UnZip(Path.Combine(Temp, "absent.zip"), Temp, "driver.zip"));
+    }
+
+    [Fact]
+    public void DownloadLandsAZipInstallerAsItsExeInTheTempFolder()
+    {
+        MemoryStream zip = new MemoryStream();
+        using (ZipOutputStream stream = new ZipOutputStream(zip))
+        {
+            stream.PutNextEntry(new ZipEntry("setup.exe"));
+            stream.Write(new byte[] { 77, 90, 3, 4 }, 0, 4);
+        }
+        string url = Serve(200, "application/zip", zip.ToArray(), out _) + "driver.zip";
+
+        typeof(DownloadSetup).GetMethod("Download", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { url });
+
+        string temp = Path.Combine(Application.StartupPath, "TrueTemp");
+        Assert.Equal(new byte[] { 77, 90, 3, 4 }, File.ReadAllBytes(Path.Combine(temp, "driver.exe")));
+        Assert.Empty(Directory.GetFiles(Path.Combine(temp, "ZipTemp")));
     }
 
     [Fact]

@@ -54,6 +54,11 @@ public abstract class LibraryTest : IDisposable
     /// </summary>
     protected static string Serve(int status, string contentType, string reply, out System.Threading.Tasks.Task<string> request)
     {
+        return Serve(status, contentType, Encoding.UTF8.GetBytes(reply), out request);
+    }
+
+    protected static string Serve(int status, string contentType, byte[] bytes, out System.Threading.Tasks.Task<string> request)
+    {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -66,7 +71,6 @@ public abstract class LibraryTest : IDisposable
         {
             HttpListenerContext context = listener.GetContext();
             string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            byte[] bytes = Encoding.UTF8.GetBytes(reply);
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType;
             context.Response.ContentLength64 = bytes.Length;

@@ -57,7 +57,9 @@ public class SystemTests : LibraryTest
         DataTable table = data.Tables.Add("item");
         table.Columns.Add("name");
         table.Rows.Add("中文");
-        Assert.Contains("<root><item><name>中文</name></item></root>", FileOpi.ConvertDataSetToXML(data));
+        string xml = FileOpi.ConvertDataSetToXML(data);
+        Assert.StartsWith("<root><item><name>中文</name></item></root>", xml);
+        new System.Xml.XmlDocument().LoadXml(xml);
         DataSet back = FileOpi.ConvertXMLToDataSet("<root><item><name>中文</name></item><item><name>b</name></item></root>");
         Assert.Equal("b", back.Tables["item"].Rows[1]["name"]);
         Assert.Throws<DeException>(() => FileOpi.ConvertXMLToDataSet("<broken"));

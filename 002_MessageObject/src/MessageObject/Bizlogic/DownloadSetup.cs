@@ -55,7 +55,7 @@ namespace MessageObject.Bizlogic
                 string fullPath = Path.Combine(System.Windows.Forms.Application.StartupPath, DetectionContext.Instance.InstallCAupdatePath);
                 if (FileName != "" && FileName != null)
                 {
-                    FolderPath = fullPath + @"\ZipTemp";
+                    FolderPath = fullPath + @"\ZipTemp\";
                 }
                 else
                 {

@@ -220,7 +220,7 @@ namespace MessageObject.Bizlogic
                 //定義字元 
                 UnicodeEncoding utf = new UnicodeEncoding();
 
-                return utf.GetString(arr).Trim();
+                return utf.GetString(arr).Trim().TrimStart('\uFEFF');
             }
             catch (Exception ex)
             {
