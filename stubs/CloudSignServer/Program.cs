@@ -41,6 +41,8 @@ class Program
     class User
     {
         public string Mobile, Password, CertB64, CertId;
+        /// <summary>The last code sent by SMS, which a check takes as well as the password.</summary>
+        public string Code;
         public AsymmetricKeyParameter Key;
         public X509Certificate Cert;
         public List<Seal> Seals = new List<Seal>();
@@ -204,7 +206,8 @@ class Program
         {
             return 1;
         }
-        return user.Password == In(request, "password") ? 0 : 2;
+        string password = In(request, "password");
+        return user.Password == password || user.Code == password ? 0 : 2;
     }
 
     static User ByCert(string certB64)
@@ -307,7 +310,8 @@ class Program
                 {
                     return 1;
                 }
-                Console.WriteLine("SMS to " + mobile + ": code " + random.Next(100000, 1000000));
+                users[mobile].Code = random.Next(100000, 1000000).ToString();
+                Console.WriteLine("SMS to " + mobile + ": code " + users[mobile].Code);
                 return 0;
             default:
                 return 9;

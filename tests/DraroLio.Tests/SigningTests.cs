@@ -170,8 +170,15 @@ public class SigningTests : ControlTest, IClassFixture<SignServer>
     [Fact]
     public void SendSignPwdAsksTheServerForACode()
     {
-        Assert.Equal(0, Control.SendSignPwd("13900000000"));
-        Assert.True(server.Logged("SMS to 13900000000: code"));
+        Assert.Equal(0, Control.SendSignPwd("13800000000"));
+        Assert.True(server.Logged("SMS to 13800000000: code"));
+        string sms;
+        lock (server.Log)
+        {
+            sms = server.Log.Last(line => line != null && line.StartsWith("SMS to 13800000000: code "));
+        }
+        Assert.StartsWith("<Signature>", Control.CloudSign(Params(sms.Substring(sms.LastIndexOf(' ') + 1))));
+        Assert.Equal(ErrorConfig.NETWORK_SERVER_PASSWORD_ERROR.ToString(), Control.CloudSign(Params("000000")));
         Assert.Equal(ErrorConfig.NETWORK_SERVER_APP_NULL, Control.SendSignPwd("13700000000"));
     }
 
