@@ -305,13 +305,12 @@ class Program
                 output.Append("<signID>").Append(id).Append("</signID>");
                 return 0;
             case "SOF_SendPwdMsg":
-                mobile = In(request, "telephone");
-                if (!users.ContainsKey(mobile))
+                if (!users.TryGetValue(In(request, "telephone"), out user))
                 {
                     return 1;
                 }
-                users[mobile].Code = random.Next(100000, 1000000).ToString();
-                Console.WriteLine("SMS to " + mobile + ": code " + users[mobile].Code);
+                user.Code = random.Next(100000, 1000000).ToString();
+                Console.WriteLine("SMS to " + user.Mobile + ": code " + user.Code);
                 return 0;
             default:
                 return 9;

@@ -66,15 +66,23 @@ public class DownloadTests : LibraryTest
         Assert.False(request.Wait(500));
     }
 
+    /// <summary>A zip holding one entry, setup.exe, with the given bytes.</summary>
+    private static byte[] Zip(byte[] setup)
+    {
+        MemoryStream zip = new MemoryStream();
+        using (ZipOutputStream stream = new ZipOutputStream(zip))
+        {
+            stream.PutNextEntry(new ZipEntry("setup.exe"));
+            stream.Write(setup, 0, setup.Length);
+        }
+        return zip.ToArray();
+    }
+
     [Fact]
     public void UnZipWritesTheEntryUnderTheDriversExeName()
     {
         string zip = Path.Combine(Temp, "driver.zip");
-        using (ZipOutputStream stream = new ZipOutputStream(File.Create(zip)))
-        {
-            stream.PutNextEntry(new ZipEntry("setup.exe"));
-            stream.Write(new byte[] { 77, 90, 1, 2 }, 0, 4);
-        }
+        File.WriteAllBytes(zip, Zip(new byte[] { 77, 90, 1, 2 }));
 
         Assert.True(DownloadSetup.UnZip(zip, Path.Combine(Temp, "out"), "driver.zip"));
         Assert.Equal(new byte[] { 77, 90, 1, 2 }, File.ReadAllBytes(Path.Combine(Temp, "out", "driver.exe")));
@@ -84,13 +92,7 @@ public class DownloadTests : LibraryTest
     [Fact]
     public void DownloadLandsAZipInstallerAsItsExeInTheTempFolder()
     {
-        MemoryStream zip = new MemoryStream();
-        using (ZipOutputStream stream = new ZipOutputStream(zip))
-        {
-            stream.PutNextEntry(new ZipEntry("setup.exe"));
-            stream.Write(new byte[] { 77, 90, 3, 4 }, 0, 4);
-        }
-        string url = Serve(200, "application/zip", zip.ToArray(), out _) + "driver.zip";
+        string url = Serve(200, "application/zip", Zip(new byte[] { 77, 90, 3, 4 }), out _) + "driver.zip";
 
         typeof(DownloadSetup).GetMethod("Download", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { url });
 
