@@ -22,6 +22,7 @@ public class CryptoTokenTests : LibraryTest
         string sealed2 = TripleDES4CA.Encrypt3DES("{\"deviceNum\":\"1\"}", "any length key");
         Assert.Equal("{\"deviceNum\":\"1\"}", TripleDES4CA.Decrypt3DES(sealed2, "any length key"));
         Assert.Equal("", TripleDES4CA.Decrypt3DES("not base64 %", "any length key"));
+        Assert.Equal("{\"name\":\"北京公司\"}", TripleDES4CA.Decrypt3DES(TripleDES4CA.Encrypt3DES("{\"name\":\"北京公司\"}", "k"), "k"));
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", TripleDES4CA.GetMD5("abc"));
     }
 
@@ -82,9 +83,10 @@ public class CryptoTokenTests : LibraryTest
         FieldInfo certRest(string name) => typeof(CertRest).GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
         string key = (string)certRest("Key").GetValue(null);
         certRest("certUpdateUrl").SetValue(null, Serve(200, "text/plain", TripleDES4CA.Encrypt3DES("{\"code\":\"0\"}", key), out var update));
+        new Ini().SetValue(CONTAST.OtherInfo, "CertRestAppSecret", "deployed secret");
 
         Assert.Equal("{\"code\":\"0\"}", CertRest.DoCertUpdate("updateCert", "{\"sn\":\"01AB\"}"));
-        Assert.True(TokenAuth.Check(Uri.UnescapeDataString(Field(update.Result, "access_token")), "<APP_SECRET>"));
+        Assert.True(TokenAuth.Check(Uri.UnescapeDataString(Field(update.Result, "access_token")), "deployed secret"));
         Assert.Equal("{\"sn\":\"01AB\"}", TripleDES4CA.Decrypt3DES(Uri.UnescapeDataString(Field(update.Result, "data")), key));
 
         certRest("commitDataUrl").SetValue(null, Serve(200, "text/plain", "", out var commit));

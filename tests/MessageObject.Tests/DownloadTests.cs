@@ -124,6 +124,13 @@ public class DownloadTests : LibraryTest
         Assert.Equal("payload", File.ReadAllText(file));
         Assert.False(WebDownload.DownLoad(Serve(200, "text/html; charset=utf-8", "<html/>", out _), Path.Combine(Temp, "page.bin")));
         Assert.False(File.Exists(Path.Combine(Temp, "page.bin")));
+
+        // Each refused answer gives its connection back, so a third to the same server is not
+        // left waiting for one of the two.
+        string pages = Serve(200, "text/html", "<html/>", out _, 3);
+        var saved = System.Threading.Tasks.Task.Run(() => Enumerable.Range(0, 3).Count(i => WebDownload.DownLoad(pages, Path.Combine(Temp, "page.bin"))));
+        Assert.True(saved.Wait(10000));
+        Assert.Equal(0, saved.Result);
     }
 
     [Fact]

@@ -24,6 +24,12 @@ public class RegistryTests : LibraryTest
         Assert.Equal(2, key.GetValue("https"));
         Assert.Equal(2, key.GetValue("http"));
 
+        // A port is not part of the zone entry, and a host with no dot is its own key.
+        TrustSiteHelper.addTrustSite("https://mail.trust.example:8443/");
+        Assert.Equal(2, Registry.CurrentUser.OpenSubKey(ZoneMap + @"\Domains\trust.example\mail").GetValue("https"));
+        TrustSiteHelper.addTrustSite("http://intranet/app");
+        Assert.Equal(2, Registry.CurrentUser.OpenSubKey(ZoneMap + @"\Domains\intranet").GetValue("http"));
+
         // Under Mono the current user's SID is not known, so delete ends in its own catch.
         TrustSiteHelper.deleteTrustSite("https://www.trust.example/login");
     }
@@ -36,7 +42,7 @@ public class RegistryTests : LibraryTest
         ranges.CreateSubKey("Range3").SetValue(":Range", "127.0.0.3");
 
         TrustSiteHelper.addTrustSite("http://127.0.0.1/app");
-        TrustSiteHelper.addTrustSite("https://127.0.0.1");
+        TrustSiteHelper.addTrustSite("https://127.0.0.1:8443");
 
         RegistryKey range = ranges.OpenSubKey("Range2");
         Assert.Equal("127.0.0.1", range.GetValue(":Range"));
@@ -46,9 +52,12 @@ public class RegistryTests : LibraryTest
     }
 
     [Fact]
-    public void IESafeSetMarksActiveXSettingsOfTheInternetZone()
+    public void IESafeSetMarksActiveXSettingsOfTheTrustedZoneAlone()
     {
-        Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\3");
+        const string zones = @"Software\Microsoft\Windows\CurrentVersion\Internet Settings\Zones\";
+        Registry.CurrentUser.DeleteSubKeyTree(zones, false);
+        RegistryKey internet = Registry.CurrentUser.CreateSubKey(zones + "3");
+        Registry.CurrentUser.CreateSubKey(zones + "2");
 
         RegistryKey zone = IESafeSet.InitActiveX();
         IESafeSet.SetActiveX(zone, "{F6D90F11-9C73-11D3-B32E-00C04F990BB4}");
@@ -57,6 +66,7 @@ public class RegistryTests : LibraryTest
 
         Assert.Equal(3, zone.GetValue("1001"));
         Assert.Equal(0, zone.GetValue("1200"));
+        Assert.Null(internet.GetValue("1200"));
     }
 
     [Fact]
@@ -85,6 +95,15 @@ public class RegistryTests : LibraryTest
         Assert.True(SysHelper.IsRegistered("{mo-test}"));
         Assert.False(SysHelper.IsRegistered("{mo-absent}"));
         Assert.Equal("", SysHelper.GetFileVersion(Path.Combine(Temp, "absent.exe")));
+
+        // A patch key without its value, or naming a file that is gone, is no patch.
+        Table("11714=Software\\mo-test-patch", "418=Path", "11880=12.0.0.0", "12298={0}.{1}.{2}.{3}");
+        Registry.LocalMachine.DeleteSubKeyTree(@"Software\mo-test-patch", false);
+        RegistryKey patch = Registry.LocalMachine.CreateSubKey(@"Software\mo-test-patch");
+        Assert.False(SysHelper.IsOfficePatch());
+        patch.SetValue("Path", Path.Combine(Temp, "absent.dll"));
+        Assert.False(SysHelper.IsOfficePatch());
+        Registry.LocalMachine.DeleteSubKeyTree(@"Software\mo-test-patch");
         Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\{mo-test}");
     }
 }

@@ -49,15 +49,15 @@ public abstract class LibraryTest : IDisposable
     }
 
     /// <summary>
-    /// Answers one request on a free loopback port with the given status, type and body; the
-    /// task gives "METHOD content-type body" of the request.
+    /// Answers one request (or the given number of them) on a free loopback port with the given
+    /// status, type and body; the task gives "METHOD content-type body" of the last request.
     /// </summary>
-    protected static string Serve(int status, string contentType, string reply, out System.Threading.Tasks.Task<string> request)
+    protected static string Serve(int status, string contentType, string reply, out System.Threading.Tasks.Task<string> request, int times = 1)
     {
-        return Serve(status, contentType, Encoding.UTF8.GetBytes(reply), out request);
+        return Serve(status, contentType, Encoding.UTF8.GetBytes(reply), out request, times);
     }
 
-    protected static string Serve(int status, string contentType, byte[] bytes, out System.Threading.Tasks.Task<string> request)
+    protected static string Serve(int status, string contentType, byte[] bytes, out System.Threading.Tasks.Task<string> request, int times = 1)
     {
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -70,6 +70,13 @@ public abstract class LibraryTest : IDisposable
         request = System.Threading.Tasks.Task.Run(() =>
         {
             HttpListenerContext context = listener.GetContext();
+            for (int i = 1; i < times; i++)
+            {
+                context.Response.StatusCode = status;
+                context.Response.ContentType = contentType;
+                context.Response.Close(bytes, false);
+                context = listener.GetContext();
+            }
             string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
             context.Response.StatusCode = status;
             context.Response.ContentType = contentType;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using MessageObject;
 using MessageObject.Bizlogic;
 using MessageObject.Helpers;
@@ -52,6 +53,18 @@ public class SystemTests : LibraryTest
         Assert.Empty(Directory.GetFiles(dir));
         FileOpi.DeleteDir(dir);
         Assert.False(Directory.Exists(dir));
+
+        // Only what is older than the date goes, in the folder and in an older subfolder.
+        Directory.CreateDirectory(Path.Combine(dir, "sub"));
+        foreach (string name in new[] { "old.txt", "new.txt", "sub/old.txt", "sub/new.txt" })
+        {
+            File.WriteAllText(Path.Combine(dir, name), "x");
+            File.SetLastWriteTime(Path.Combine(dir, name), name.EndsWith("new.txt") ? DateTime.Now : DateTime.Now.AddDays(-10));
+        }
+        Directory.SetLastWriteTime(Path.Combine(dir, "sub"), DateTime.Now.AddDays(-10));
+        FileOpi.DeleteDir(dir, DateTime.Now.AddDays(-1));
+        Assert.Equal(new[] { "new.txt" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+        Assert.Equal(new[] { "new.txt" }, Directory.GetFiles(Path.Combine(dir, "sub")).Select(Path.GetFileName));
 
         DataSet data = new DataSet("root");
         DataTable table = data.Tables.Add("item");

@@ -8,11 +8,11 @@ namespace MessageObject
 {
     public class CertRest
     {
-        private static string Key = "<3DES_KEY>"; //秘钥KEY
+        private static string Key = new Ini().GetValue(CONTAST.OtherInfo, "CertRestKey").ToString(); //秘钥KEY
 
         //调用证书系统
-        private static string certUpdateUrl = "https://www.certservice.example/inf-service_V2.7.1/service/insf_request?functionName=updateCert";
-        private static string payUrl = "https://www.certservice.example/inf-service_V2.7.1/service/insf_request?functionName=pay";
+        private static string certUpdateUrl = "https://www.certservice.example/inf-service_V2.7.1/service/insf_request?functionName=";
+        private static string payUrl = "https://www.certservice.example/inf-service_V2.7.1/service/insf_request?functionName=";
         private static string commitDataUrl = "https://upload.certservice.example/commit/collectData";
 
         /// <summary>
@@ -20,7 +20,8 @@ namespace MessageObject
         /// </summary>
         private static string GetAccessToken()
         {
-            Mac mac = new Mac("<ACCESS_KEY>", System.Text.Encoding.UTF8.GetBytes("<APP_SECRET>"));
+            Ini ini = new Ini();
+            Mac mac = new Mac(ini.GetValue(CONTAST.OtherInfo, "CertRestAccessKey").ToString(), System.Text.Encoding.UTF8.GetBytes(ini.GetValue(CONTAST.OtherInfo, "CertRestAppSecret").ToString()));
             return TokenAuth.CreateToken(mac, 5 * 60);
         }
 

@@ -20,7 +20,7 @@ namespace MessageObject
         {
             if (qMsg == null)
                 //队列(先进先出)
-                qMsg = new Queue<KeyValuePair<string, IpcMsg>>();
+                System.Threading.Interlocked.CompareExchange(ref _zmsg, new Queue<KeyValuePair<string, IpcMsg>>(), null);
             lock (qMsg)
             {
                 qMsg.Enqueue(CheckThreadMsg);

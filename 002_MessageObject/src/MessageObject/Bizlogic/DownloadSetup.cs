@@ -148,6 +148,10 @@ namespace MessageObject.Bizlogic
                             }
                             if (fileDir == fileName) continue;
                         }
+                        if (fs != null)
+                        {
+                            fs.Close();
+                        }
                         fs = File.Create(fileName);
 
                         int sourceBytes = 2048;
@@ -271,7 +275,7 @@ namespace MessageObject.Bizlogic
         public static string GetRegistryData(RegistryKey root, string subkey, string name)
         {
             string result = "";
-            RegistryKey rk = root.OpenSubKey(subkey, true);
+            RegistryKey rk = root.OpenSubKey(subkey);
             if (rk != null)
             {
                 try
@@ -282,6 +286,7 @@ namespace MessageObject.Bizlogic
                 {
                     logger.Error("GetRegistryData有問題", ex);
                 }
+                rk.Close();
             }
             return result;
         }

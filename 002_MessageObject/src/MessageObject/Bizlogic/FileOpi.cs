@@ -134,12 +134,16 @@ namespace MessageObject.Bizlogic
                 {
                     if (dirInfo.LastWriteTime < dtBefore)
                     {
-                        DeleteDir(dirInfo.FullName);
+                        DeleteDir(dirInfo.FullName, dtBefore);
                     }
                 }
             }
 
-            Directory.Delete(directoryInfo.FullName, true);
+            // Files and folders from dtBefore on stay, and so does the folder that holds them.
+            if (directoryInfo.GetFileSystemInfos().Length == 0)
+            {
+                Directory.Delete(directoryInfo.FullName, true);
+            }
         }
 
         /// <summary>

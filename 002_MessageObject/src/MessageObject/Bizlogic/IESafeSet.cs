@@ -79,7 +79,7 @@ namespace MessageObject.Bizlogic
             }
 
             RegistryKey basekey = Registry.CurrentUser;
-            string subkeyname = "Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\Zones\\3";
+            string subkeyname = "Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\Zones\\2";
             RegistryKey respect = basekey.OpenSubKey(subkeyname, true);
 
             return respect;
@@ -90,7 +90,7 @@ namespace MessageObject.Bizlogic
             try
             {
                 string value = IESafeSet.activeXSettings[key];
-                if (value.Equals("{F4E76DE3-E365-4a55-A45C-3D7658D3C45E}") || value.Equals("1001"))
+                if (key.Equals("{F4E76DE3-E365-4a55-A45C-3D7658D3C45E}") || value.Equals("1001"))
                 {
                     respect.SetValue(value, 3);
                 }

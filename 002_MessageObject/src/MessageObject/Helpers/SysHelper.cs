@@ -326,15 +326,16 @@ namespace MessageObject.Helpers
             Microsoft.Win32.RegistryKey rk = lk.OpenSubKey(StringLookup.StringTable.GetString(11714));
             if (rk != null)
             {
-                // GetValue returns null when the value is absent, so the value must exist for this
-                // check to reach the version test.
-                if (string.IsNullOrEmpty(rk.GetValue(StringLookup.StringTable.GetString(418)).ToString()))
+                // GetValue returns null when the value is absent, which reads as empty: the value
+                // must exist for this check to reach the version test.
+                if (string.IsNullOrEmpty(Convert.ToString(rk.GetValue(StringLookup.StringTable.GetString(418)))))
                 {
                     return false;
                 }
 
-                if (new Version(SysHelper.GetFileVersion(rk.GetValue(StringLookup.StringTable.GetString(418)).ToString()))
-                    < new Version(StringLookup.StringTable.GetString(11880)))
+                // A file that is not on disk has no version, and counts as unpatched.
+                string fileVersion = SysHelper.GetFileVersion(rk.GetValue(StringLookup.StringTable.GetString(418)).ToString());
+                if (fileVersion == "" || new Version(fileVersion) < new Version(StringLookup.StringTable.GetString(11880)))
                 {
                     return false;
                 }

@@ -138,7 +138,7 @@ namespace MessageObject.Helpers
             des.Mode = CipherMode.ECB;
 
             ICryptoTransform desEncrypt = des.CreateEncryptor();
-            byte[] buff = ASCIIEncoding.ASCII.GetBytes(SourceData);
+            byte[] buff = Encoding.UTF8.GetBytes(SourceData);
 
             return Convert.ToBase64String(desEncrypt.TransformFinalBlock(buff, 0, buff.Length));
         }
@@ -163,7 +163,7 @@ namespace MessageObject.Helpers
             try
             {
                 byte[] buff = Convert.FromBase64String(SourceData);
-                result = ASCIIEncoding.ASCII.GetString(desDecrypt.TransformFinalBlock(buff, 0, buff.Length));
+                result = Encoding.UTF8.GetString(desDecrypt.TransformFinalBlock(buff, 0, buff.Length));
             }
             catch { }
 

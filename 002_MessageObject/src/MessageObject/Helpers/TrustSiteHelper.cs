@@ -17,6 +17,7 @@ namespace MessageObject.Helpers
         {
             RegistryKey rkCurrentUser = Registry.CurrentUser;
             String[] host = url.Split('/');
+            host[2] = host[2].Split(':')[0];
             String scheme = host[0].Substring(0, host[0].Length - 1);
             if (isIp(host[2]))
             {
@@ -61,12 +62,13 @@ namespace MessageObject.Helpers
                     domain_rkRegDomain = rkCurrentUser.CreateSubKey(domain_registryPath);
                 }
                 String[] domainNames = host[2].Split(new char[] { '.' }, 2);
-                RegistryKey domain_rkRootDomain = domain_rkRegDomain.OpenSubKey(domainNames[1], true);
+                // A host with no dot, such as a machine name, is its own key.
+                RegistryKey domain_rkRootDomain = domain_rkRegDomain.OpenSubKey(domainNames[domainNames.Length - 1], true);
                 if (domain_rkRootDomain == null)
                 {
-                    domain_rkRootDomain = domain_rkRegDomain.CreateSubKey(domainNames[1]);
+                    domain_rkRootDomain = domain_rkRegDomain.CreateSubKey(domainNames[domainNames.Length - 1]);
                 }
-                RegistryKey domain_rkDomain = domain_rkRootDomain.OpenSubKey(domainNames[0], true);
+                RegistryKey domain_rkDomain = domainNames.Length == 1 ? domain_rkRootDomain : domain_rkRootDomain.OpenSubKey(domainNames[0], true);
                 if (domain_rkDomain == null)
                 {
                     domain_rkDomain = domain_rkRootDomain.CreateSubKey(domainNames[0]);
@@ -87,6 +89,7 @@ namespace MessageObject.Helpers
 
                 RegistryKey rkeyUser = Registry.Users;
                 String[] host = url.Split('/');
+                host[2] = host[2].Split(':')[0];
                 String scheme = host[0].Substring(0, host[0].Length - 1);
                 if (isIp(host[2]))
                 {
@@ -114,11 +117,12 @@ namespace MessageObject.Helpers
                     if (domain_rkRegDomain != null)
                     {
                         String[] domainNames = host[2].Split(new char[] { '.' }, 2);
-                        String domainName = domainNames[1];
+                        String domainName = domainNames[domainNames.Length - 1];
                         RegistryKey domain_rkRootDomain = domain_rkRegDomain.OpenSubKey(domainName, true);
                         if (domain_rkRootDomain != null)
                         {
-                            domain_rkRegDomain.DeleteSubKeyTree(domainName);
+                            // Only this host's key goes; other hosts under the same parent stay.
+                            (domainNames.Length == 1 ? domain_rkRegDomain : domain_rkRootDomain).DeleteSubKeyTree(domainNames[0]);
                         }
                     }
                 }

@@ -32,6 +32,13 @@ namespace MessageObject.Helpers
 			catch (Exception ex)
 			{
 			}
+			finally
+			{
+				if (webResponse != null)
+				{
+					webResponse.Close();
+				}
+			}
 			return false;
 		}
 
