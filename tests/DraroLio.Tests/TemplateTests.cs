@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DraroLio.tgpdfsign.template;
+using DraroLio.zalbenix.util;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -96,5 +97,12 @@ public class TemplateTests : IDisposable
         Assert.Equal(5012, template.CreatePDFJSON(Path.Combine(dir, "b.pdf"), "{} {}"));
         // items is not an array here.
         Assert.Equal(5019, template.CreatePDFJSON(Path.Combine(dir, "c.pdf"), "{\"party\":\"p\",\"items\":\"x\"}"));
+    }
+
+    [Fact]
+    public void ParseStringToXMLGivesNullForTextThatIsNotXml()
+    {
+        Assert.Equal("t", XmlUtil.ParseStringToXML("<a>t</a>").DocumentElement.InnerText);
+        Assert.Null(XmlUtil.ParseStringToXML("<a>"));
     }
 }

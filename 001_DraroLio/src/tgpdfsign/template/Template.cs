@@ -42,11 +42,12 @@ namespace DraroLio.tgpdfsign.template
             result.XmlResolver = null;
             try
             {
-                // A failed load is swallowed here and still returns the empty document.
+                // A failed load returns null, as an empty path does.
                 result.Load(templatePath);
             }
             catch (Exception e)
             {
+                result = null;
             }
             return result;
         }
@@ -294,13 +295,9 @@ namespace DraroLio.tgpdfsign.template
             finally
             {
                 // The success path already closed these, so repeat closes may throw; those
-                // exceptions are ignored.
+                // exceptions are ignored. The stamper writes to the stream, so the stream closes last.
                 try
                 {
-                    if (null != fs)
-                    {
-                        fs.Close();
-                    }
                     if (null != stamp)
                     {
                         stamp.Close();
@@ -310,6 +307,10 @@ namespace DraroLio.tgpdfsign.template
                     {
                         reader.Close();
                         reader = null;
+                    }
+                    if (null != fs)
+                    {
+                        fs.Close();
                     }
                 }
                 catch (Exception e)
@@ -340,11 +341,12 @@ namespace DraroLio.tgpdfsign.template
                 return 5012;
             }
 
+            System.IO.FileStream pdfStream = null;
             try
             {
                 Document document = new Document(pageSize);
 
-                System.IO.FileStream pdfStream = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                pdfStream = new System.IO.FileStream(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 PdfWriter.GetInstance(document, pdfStream);
                 document.Open();
                 if (tables != null)
@@ -375,6 +377,10 @@ namespace DraroLio.tgpdfsign.template
             }
             catch (Exception e)
             {
+                if (pdfStream != null)
+                {
+                    pdfStream.Close();
+                }
                 return 5019;
             }
             return 0;

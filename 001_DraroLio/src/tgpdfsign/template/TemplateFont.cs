@@ -33,7 +33,7 @@ namespace DraroLio.tgpdfsign.template
 
         /// <summary>
         /// Uses the second face in the SimSun collection with Identity-H encoding so CJK text
-        /// renders, and embeds the font. Returns null if the font file cannot be loaded.
+        /// renders, and embeds the font. Throws if the font file cannot be loaded.
         /// </summary>
         public Font GetFont()
         {
@@ -45,6 +45,7 @@ namespace DraroLio.tgpdfsign.template
             }
             catch (System.Exception e)
             {
+                throw;
             }
             return reuslt;
         }

@@ -103,6 +103,7 @@ namespace DraroLio.tgpdfsign.template
             Bitmap imgBitMap = (Bitmap)rm.GetObject(imgName, Properties.Resources.Culture);
             System.IO.MemoryStream png = new System.IO.MemoryStream();
             imgBitMap.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+            imgBitMap.Dispose();
             iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(png.ToArray());
             img.Alignment = align;
             img.ScaleAbsolute(width, height);

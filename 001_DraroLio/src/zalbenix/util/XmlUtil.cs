@@ -41,7 +41,7 @@ namespace DraroLio.zalbenix.util
         /**
 		 * 字符串转换为Xml文档
 		 * @param xmlStr 待转换的字符串
-		 * @return Xml文档
+		 * @return Xml文档，字符串不是合法XML时为null
 		 */
         public static XmlDocument ParseStringToXML(string xmlStr)
         {
@@ -54,6 +54,7 @@ namespace DraroLio.zalbenix.util
             }
             catch (Exception)
             {
+                xmlDocument = null;
             }
             return xmlDocument;
         }
