@@ -63,10 +63,11 @@ namespace MessageObject.Helpers
                 }
                 String[] domainNames = host[2].Split(new char[] { '.' }, 2);
                 // A host with no dot, such as a machine name, is its own key.
-                RegistryKey domain_rkRootDomain = domain_rkRegDomain.OpenSubKey(domainNames[domainNames.Length - 1], true);
+                String domainName = domainNames[domainNames.Length - 1];
+                RegistryKey domain_rkRootDomain = domain_rkRegDomain.OpenSubKey(domainName, true);
                 if (domain_rkRootDomain == null)
                 {
-                    domain_rkRootDomain = domain_rkRegDomain.CreateSubKey(domainNames[domainNames.Length - 1]);
+                    domain_rkRootDomain = domain_rkRegDomain.CreateSubKey(domainName);
                 }
                 RegistryKey domain_rkDomain = domainNames.Length == 1 ? domain_rkRootDomain : domain_rkRootDomain.OpenSubKey(domainNames[0], true);
                 if (domain_rkDomain == null)
