@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Application = System.Windows.Forms.Application; using Newtonsoft.Json;namespace MessageObject.DateBean
 {
@@ -13,12 +12,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
     {
         public string faqtype
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._faqtype;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._faqtype = value;
@@ -31,12 +28,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
         /// </summary>
         public string starttime
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._starttime;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._starttime = value;
@@ -49,12 +44,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
         /// </summary>
         public string endtime
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._endtime;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._endtime = value;
@@ -63,12 +56,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
 
         public string faqtitle
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._faqtitle;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._faqtitle = value;
@@ -77,12 +68,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
 
         public string faqcontent
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._faqcontent;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._faqcontent = value;
@@ -94,12 +83,10 @@ using Application = System.Windows.Forms.Application; using Newtonsoft.Json;name
         /// </summary>
         public string faqurl
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._faqurl;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._faqurl = value;

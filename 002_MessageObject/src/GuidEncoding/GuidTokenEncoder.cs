@@ -1,7 +1,5 @@
 using System;
 
-using System.Runtime.CompilerServices;
-
 namespace GuidEncoding
 {
     /// <summary>
@@ -10,7 +8,6 @@ namespace GuidEncoding
     /// </summary>
     internal class GuidTokenEncoder
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static byte[] EncodeToToken(Guid guid, int xorKey = 255)
         {
             // The key is kept in a static field, so concurrent calls with different keys can see
@@ -19,14 +16,12 @@ namespace GuidEncoding
             return GuidTokenEncoder.EncodeBytes(guid);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GuidToBase64(Guid guid)
         {
             byte[] bytes = guid.ToByteArray();
             return Convert.ToBase64String(bytes);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static byte[] EncodeBytes(Guid guid)
         {
             byte[] bytes = guid.ToByteArray();
@@ -52,15 +47,11 @@ namespace GuidEncoding
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         private static int GetXorKey()
         {
             return GuidTokenEncoder._xorKey;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         private static void SetXorKey(int xorKey)
         {
             GuidTokenEncoder._xorKey = xorKey;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using System.Runtime.CompilerServices;
 
 namespace HttpRequests
 {
@@ -12,7 +11,6 @@ namespace HttpRequests
     /// </summary>
     internal class HttpRequestClient
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpRequestClient()
         {
             // Every constructor sets a content type and an empty body, so Send can always read
@@ -23,7 +21,6 @@ namespace HttpRequests
             this.SetBody("");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpRequestClient(string url)
         {
             this.SetUrl(url);
@@ -32,7 +29,6 @@ namespace HttpRequests
             this.SetBody("");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpRequestClient(string url, HttpVerbs.HttpMethod httpMethod)
         {
             this.SetUrl(url);
@@ -41,7 +37,6 @@ namespace HttpRequests
             this.SetBody("");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public HttpRequestClient(string url, HttpVerbs.HttpMethod httpMethod, string parms)
         {
             this.SetUrl(url);
@@ -50,14 +45,12 @@ namespace HttpRequests
             this.SetBody(parms);
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string Send()
         {
             // Sends to the stored url with nothing appended.
             return this.SendRequest("");
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public string SendRequest(string path)
         {
             // The path is added to the url as plain text with no separator.
@@ -117,57 +110,41 @@ namespace HttpRequests
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public string GetUrl()
         {
             return this._url;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public void SetUrl(string url)
         {
             this._url = url;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public HttpVerbs.HttpMethod GetMethod()
         {
             return this._method;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public void SetMethod(HttpVerbs.HttpMethod method)
         {
             this._method = method;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public string GetContentType()
         {
             return this._contentType;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public void SetContentType(string contentType)
         {
             this._contentType = contentType;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public string GetBody()
         {
             return this._body;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        [SpecialName]
         public void SetBody(string body)
         {
             this._body = body;

@@ -1,10 +1,7 @@
-using System.Runtime.CompilerServices;
-
 namespace TokenGeneration
 {
     internal class TokenFactory
     {
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CreateAuthToken()
         {
             // Signing key and secret come from the string table; the secret is turned into bytes

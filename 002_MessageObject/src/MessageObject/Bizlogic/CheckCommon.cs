@@ -3,7 +3,6 @@ namespace MessageObject.Bizlogic
     using MessageObject;
     using System;
     using System.IO;
-    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Security.Cryptography.X509Certificates;
 
@@ -15,7 +14,6 @@ namespace MessageObject.Bizlogic
     {
         [DllImport(@"DelCertificates.dll")]
         public static extern bool deleteReg();
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void ClearCert()
         {
             // The folder is built by appending a fixed suffix to an environment variable's value.
@@ -31,12 +29,10 @@ namespace MessageObject.Bizlogic
             deleteReg();
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public CheckCommon()
         {
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static int GetIECertCount()
         {
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
@@ -46,7 +42,6 @@ namespace MessageObject.Bizlogic
             X509Certificate2Collection collection = certificates;
             return collection.Count;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool HasCertRest(bool isSM2)
         {
             try
@@ -78,7 +73,6 @@ namespace MessageObject.Bizlogic
                 return true;
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static long GetDirectoryLength(string dirPath)
         {
             DirectoryInfo info = new DirectoryInfo(dirPath);
@@ -107,13 +101,11 @@ namespace MessageObject.Bizlogic
             }
             return num;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static long FileSize(string filePath)
         {
             FileInfo info = new FileInfo(filePath);
             return info.Length;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CleariWebOAFile(object state)
         {
             // Every exception is swallowed, so callers get no signal when cleanup fails.

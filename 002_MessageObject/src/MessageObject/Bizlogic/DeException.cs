@@ -1,7 +1,6 @@
 namespace MessageObject.Bizlogic
 {
     using System;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Exception that carries an application error code alongside the message.
@@ -11,19 +10,16 @@ namespace MessageObject.Bizlogic
         private string errorCode;
         public string ErrorCode
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this.errorCode;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this.errorCode = value;
             }
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DeException(string strErrorCode, string strExcepitonMsg) : base(strExcepitonMsg)
         {
             this.ErrorCode = strErrorCode;
@@ -32,7 +28,6 @@ namespace MessageObject.Bizlogic
         /// <summary>
         /// Keeps the causing exception as InnerException while adding the error code.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public DeException(string strErrorCode, string strExcepitonMsg, Exception ex) : base(strExcepitonMsg, ex)
         {
             this.ErrorCode = strErrorCode;

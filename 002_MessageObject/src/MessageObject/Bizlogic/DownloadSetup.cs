@@ -7,7 +7,6 @@ using System.IO;
 using System.Management;
 using System.Net;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 
 namespace MessageObject.Bizlogic
 {
@@ -15,7 +14,6 @@ namespace MessageObject.Bizlogic
     {
         protected static readonly ILog logger = LogManager.GetLogger("Csp3CaDriverTest");
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void GetSetup(Object state)
         {
             string UrlStr = "";
@@ -43,7 +41,6 @@ namespace MessageObject.Bizlogic
                 logger.Error("GetSetup Error　:", ex);
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static void Download(string UrlStr)
         {
             if (UrlStr != "" && UrlStr != null)
@@ -85,7 +82,6 @@ namespace MessageObject.Bizlogic
                 }
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetProcessorArchitecture()
         {
             try
@@ -109,7 +105,6 @@ namespace MessageObject.Bizlogic
                 return string.Empty;
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool UnZip(string fileToUnZip, string zipedFolder, string driverName)
         {
             #region//變數
@@ -192,7 +187,6 @@ namespace MessageObject.Bizlogic
             }
             return result;
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DownFaqtxt(Object state)
         {
             try
@@ -219,7 +213,6 @@ namespace MessageObject.Bizlogic
                 logger.Error("Csp3CaDriverDisk 下載faq檔失敗 發生錯誤");
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void StartCAClient(Object state)
         {
             string wStrCAClientPath = System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, @"esctlaLUpdate10.23.exe");
@@ -249,7 +242,6 @@ namespace MessageObject.Bizlogic
                 logger.Error("StartCAClient : ", ex);
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void StartCADriver(Object state)
         {
             string SubKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall\";
@@ -271,7 +263,6 @@ namespace MessageObject.Bizlogic
                 logger.Error("StartCAClient : ", ex);
             }
         }
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetRegistryData(RegistryKey root, string subkey, string name)
         {
             string result = "";

@@ -4,7 +4,6 @@ using System.IO;
 using System.Data;
 using System.Xml;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 
 namespace MessageObject.Bizlogic
 {
@@ -17,7 +16,6 @@ namespace MessageObject.Bizlogic
         /// 獲得系統根目錄
         /// </summary>
         /// <returns>系統根目錄</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static String GetWinDir()
         {
             if (IntPtr.Size == 4)
@@ -31,7 +29,6 @@ namespace MessageObject.Bizlogic
         /// 獲得系統臨時檔案目錄
         /// </summary>
         /// <returns>系統臨時檔案目錄</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static String GetSysTempDir()
         {
             return Environment.GetEnvironmentVariable("Temp");
@@ -41,7 +38,6 @@ namespace MessageObject.Bizlogic
         /// 獲得當前程式執行目錄
         /// </summary>
         /// <returns>當前程式執行根目錄</returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static String GetCurrentDir()
         {
             return Application.StartupPath;
@@ -52,7 +48,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="StrDirPath">資料夾路徑名稱</param>
         /// <param name="Override">是否覆蓋</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void CreateDir(String StrDirPath, Boolean Override)
         {
             if (!Directory.Exists(StrDirPath))
@@ -78,7 +73,6 @@ namespace MessageObject.Bizlogic
         /// 刪除檔案，如果檔案未找到，失敗或者是只讀，則丟擲異常
         /// </summary>
         /// <param name="StrFullFileName">檔案的完全限定名，例如 C:\test\test.mdb</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteFile(String StrFullFileName)
         {
             if (File.Exists(StrFullFileName))
@@ -91,7 +85,6 @@ namespace MessageObject.Bizlogic
         /// 刪除資料夾下的所有目錄和檔案。
         /// </summary>
         /// <param name="strDirPath">要刪除的資料夾物理檔名</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteDir(String strDirPath)
         {
             DeleteDir(
@@ -103,7 +96,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="strDirPath">要刪除的資料夾物理檔名</param>
         /// <param name="dtBefore">資料夾和檔案修改起始日期</param>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void DeleteDir(
             String strDirPath, DateTime dtBefore)
         {
@@ -151,7 +143,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="xmlData"></param>
         /// <returns></returns>
-         [MethodImpl(MethodImplOptions.NoInlining)]
         public static DataSet ConvertXMLToDataSet(string xmlData)
         {
           StringReader stream = null;
@@ -197,7 +188,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="xmlDS"></param>
         /// <returns></returns>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static string ConvertDataSetToXML(DataSet xmlDS)
         {
             MemoryStream stream = null;

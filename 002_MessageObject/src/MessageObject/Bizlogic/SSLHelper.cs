@@ -19,7 +19,6 @@ namespace MessageObject.Bizlogic
 
         public static SSLHelper Instance
         {
-            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get { helper = new SSLHelper(); return helper; }
         }
 
@@ -53,7 +52,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="schannel">SChannel通道句柄</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool SslEmptyCacheW(IntPtr schannel)
         {
             //  找到API地址
@@ -70,7 +68,6 @@ namespace MessageObject.Bizlogic
         /// </summary>
         /// <param name="schannel">SChannel通道句柄</param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool SslEmptyCacheA(IntPtr schannel)
         {
             //  找到API地址

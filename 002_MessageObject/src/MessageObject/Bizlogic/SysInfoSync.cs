@@ -3,7 +3,6 @@ using log4net;
 using Newtonsoft.Json;
 using MessageObject.Helpers;
 using Newtonsoft.Json.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using HttpRequests;
 
@@ -20,7 +19,6 @@ namespace MessageObject.Bizlogic
 		/// <summary>
 		/// The object parameter matches a thread-pool or timer callback and is not used.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void InitSys(object state)
 		{
 			// Any failure in the request, JSON parsing or the settings update is logged and

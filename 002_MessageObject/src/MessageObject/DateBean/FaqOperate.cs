@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Forms;
 using Application = System.Windows.Forms.Application;using log4net;
@@ -19,12 +18,10 @@ namespace MessageObject.DateBean
     {
         public List<FaqInfoItem> faqhelp
         {
-            [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return this._faqhelp;
             }
-            [MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 this._faqhelp = value;
@@ -40,7 +37,6 @@ namespace MessageObject.DateBean
         /// Returns the FAQ list with entries outside their time window removed, or null on any
         /// failure.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public static FaqInfo getfaqinfo()
         {
             try
@@ -81,7 +77,6 @@ namespace MessageObject.DateBean
         /// <summary>
         /// Reads the FAQ from a file beside the executable; the Url argument is not used.
         /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
         private static string ReadFaqJson(string Url)
         {
             string text = Application.StartupPath + StringLookup.StringTable.N5b4i3QKVl(1840) + DetectionContext.Instance.FAQ_NAME;

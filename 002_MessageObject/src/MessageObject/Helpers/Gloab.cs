@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace MessageObject.Helpers
 {
     /// <summary>
@@ -19,12 +17,10 @@ namespace MessageObject.Helpers
 
         public static string CheckMode
         {
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Gloab._checkMode;
             }
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 Gloab._checkMode = value;
@@ -33,12 +29,10 @@ namespace MessageObject.Helpers
 
         public static string MobileCertEnc
         {
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Gloab._mobileCertEnc;
             }
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 Gloab._mobileCertEnc = value;
@@ -47,12 +41,10 @@ namespace MessageObject.Helpers
 
         public static string MobileCertSign
         {
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Gloab._mobileCertSign;
             }
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 Gloab._mobileCertSign = value;
@@ -61,12 +53,10 @@ namespace MessageObject.Helpers
 
         public static string EvnevexDogNum
         {
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
                 return Gloab._evnevexDogNum;
             }
-            [System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.NoInlining)]
             set
             {
                 Gloab._evnevexDogNum = value;

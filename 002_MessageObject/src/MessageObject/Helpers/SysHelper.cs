@@ -22,7 +22,6 @@ namespace MessageObject.Helpers
         /// 获取系统位数
         /// </summary>
         /// <returns>返回位数</returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static int GetSysAddressWidth()
         {
             string addWidth;
@@ -72,7 +71,6 @@ namespace MessageObject.Helpers
         /// 获取系统目录
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetWinDir()
         {
             // The directory chosen depends on the reported width, so a WMI failure in a 32-bit
@@ -91,7 +89,6 @@ namespace MessageObject.Helpers
         /// 获取Office出版商
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetOfficeVersion()
         {
             // Word is checked before WPS, so a machine with both reports Word. Each result gets
@@ -115,7 +112,6 @@ namespace MessageObject.Helpers
         /// 获取已安装Office版本
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetInstallWordVersion()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -177,7 +173,6 @@ namespace MessageObject.Helpers
         /// 获取已安装WPS版本
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetInstallWPSVersion()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -191,7 +186,6 @@ namespace MessageObject.Helpers
         }
 
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetSupportOfficePrefx()
         {
             //  如果没有安装Office
@@ -207,7 +201,6 @@ namespace MessageObject.Helpers
             return "";
         }
 
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetFilter(string otherFilter)
         {
             // With no supported editor, the prefix is empty and the filter is built from
@@ -223,7 +216,6 @@ namespace MessageObject.Helpers
         /// 检测是否注册支持Word导出PDF和XPS
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsWordSaveAsPdf()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -271,7 +263,6 @@ namespace MessageObject.Helpers
         /// 检测是否注册了Accdb支持环境
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsRegedAccdb()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -287,7 +278,6 @@ namespace MessageObject.Helpers
         /// 检测是否注册了Soap电子签名环境
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsSoapSDK()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -303,7 +293,6 @@ namespace MessageObject.Helpers
         /// 检测是否注册了XccedZip组件
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsXccedZip()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -319,7 +308,6 @@ namespace MessageObject.Helpers
         /// 检测是否打补丁
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsOfficePatch()
         {
             Microsoft.Win32.RegistryKey lk = Microsoft.Win32.Registry.LocalMachine;
@@ -348,7 +336,6 @@ namespace MessageObject.Helpers
         /// 获取系统名称
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetProductName()
         {
             string productName = "";
@@ -375,7 +362,6 @@ namespace MessageObject.Helpers
         /// 获取系统网卡信息
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetMac()
         {
             string macAddress = string.Empty;
@@ -407,7 +393,6 @@ namespace MessageObject.Helpers
         /// 获取系统数据访问版本信息
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetMDAC()
         {
             string mdacVersion = "";
@@ -433,7 +418,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="FileName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetFileVersion(string FileName)
         {
             // A missing file gives an empty string, not an exception.
@@ -458,7 +442,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="serviceName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsServiceStart(string serviceName)
         {
             // Constructing the controller does not check the name. An unknown service only fails
@@ -486,7 +469,6 @@ namespace MessageObject.Helpers
         /// windows服务的启动
         /// </summary>
         /// <param name="serviceName"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool StartService(string serviceName)
         {
             bool ret = true;
@@ -528,7 +510,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="serviceName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool ServiceIsExisted(string serviceName)
         {
             ServiceController[] services = ServiceController.GetServices();
@@ -546,7 +527,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="clsid"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsRegistered(string clsid)
         {
             bool isRegister = false;
@@ -569,7 +549,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="strName"></param>
         /// <param name="arguments"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool InstallProcess(string strName, string arguments)
         {
             try
@@ -600,7 +579,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="strName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool RepairDllStatrup(string strName)
         {
             try
@@ -634,7 +612,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="strName"></param>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool RepairDllSysWinDir(string strName)
         {
             try
@@ -665,7 +642,6 @@ namespace MessageObject.Helpers
         /// </summary>
         /// <param name="keyName"></param>
         /// <param name="newKeyValue"></param>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ModifyAppSettings(string keyName, string newKeyValue)
         {
             Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
@@ -682,7 +658,6 @@ namespace MessageObject.Helpers
         /// 判断系统是否为中文
         /// </summary>
         /// <returns></returns>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool IsChineseLanguage()
         {
             // This reads the app setting, not the OS culture. A missing key compares as null and

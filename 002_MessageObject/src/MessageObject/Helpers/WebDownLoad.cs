@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.IO;
-using System.Runtime.CompilerServices;
 
 namespace MessageObject.Helpers
 {
@@ -11,7 +10,6 @@ namespace MessageObject.Helpers
 		/// Returns true only when the body was saved in full within the time limit and the content
 		/// type has not the excluded prefix.
 		/// </summary>
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool DownLoad(string Url, string FileName)
 		{
 			bool result = false;
@@ -42,7 +40,6 @@ namespace MessageObject.Helpers
 			return false;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static bool SaveResponse(WebResponse webResponse, string savefile)
 		{
 			DateTime now = DateTime.Now;
