@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using HttpRequests;
 
 using Application = System.Windows.Forms.Application;
-using Newtonsoft.Json;
+
 namespace MessageObject.Bizlogic
 {
     /// <summary>

@@ -6,9 +6,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using Application = System.Windows.Forms.Application;using log4net;
+using Application = System.Windows.Forms.Application;
+using log4net;
 
-using Newtonsoft.Json;
 namespace MessageObject.DateBean
 {
     /// <summary>

@@ -1,9 +1,9 @@
 using Newtonsoft.Json;
 using System.Windows.Forms;
-using Application = System.Windows.Forms.Application; using Newtonsoft.Json;namespace MessageObject.DateBean
-{
-    
+using Application = System.Windows.Forms.Application;
 
+namespace MessageObject.DateBean
+{
     /// <summary>
     /// One FAQ entry as read from JSON; property names are lower case so they match the JSON keys
     /// by name.
