@@ -62,11 +62,10 @@ namespace HttpRequests
             // A body is only sent for POST and PUT; for other methods it is ignored.
             if (!string.IsNullOrEmpty(this.GetBody()) && this.GetMethod() == HttpVerbs.HttpMethod.POST)
             {
-                new UTF8Encoding();
                 // The body is encoded with the named code page, and the length is set from the
                 // byte count, not from the string's length.
                 byte[] bytes = Encoding.GetEncoding(StringLookup.StringTable.N5b4i3QKVl(5742)).GetBytes(this.GetBody());
-                httpWebRequest.ContentLength = (long)bytes.Length;
+                httpWebRequest.ContentLength = bytes.Length;
                 using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
                     requestStream.Write(bytes, 0, bytes.Length);
@@ -74,15 +73,13 @@ namespace HttpRequests
             }
             if (!string.IsNullOrEmpty(this.GetBody()) && this.GetMethod() == HttpVerbs.HttpMethod.PUT)
             {
-                new UTF8Encoding();
-                byte[] bytes2 = Encoding.GetEncoding(StringLookup.StringTable.N5b4i3QKVl(5742)).GetBytes(this.GetBody());
-                httpWebRequest.ContentLength = (long)bytes2.Length;
-                using (Stream requestStream2 = httpWebRequest.GetRequestStream())
+                byte[] bytes = Encoding.GetEncoding(StringLookup.StringTable.N5b4i3QKVl(5742)).GetBytes(this.GetBody());
+                httpWebRequest.ContentLength = bytes.Length;
+                using (Stream requestStream = httpWebRequest.GetRequestStream())
                 {
-                    requestStream2.Write(bytes2, 0, bytes2.Length);
+                    requestStream.Write(bytes, 0, bytes.Length);
                 }
             }
-            string result;
             using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
             {
                 string text = string.Empty;
@@ -105,9 +102,8 @@ namespace HttpRequests
                         }
                     }
                 }
-                result = text;
+                return text;
             }
-            return result;
         }
 
         public string GetUrl()

@@ -6,11 +6,11 @@ namespace MessageObject
     public class ChannelQueue:
         MarshalByRefObject
     {
-        private static Queue<KeyValuePair<string, IpcMsg>> _zmsg = null;
+        private static Queue<KeyValuePair<string, IpcMsg>> _qMsg = null;
         public static Queue<KeyValuePair<string, IpcMsg>> qMsg
         {
-            get { return _zmsg; }
-            set { _zmsg = value; }
+            get { return _qMsg; }
+            set { _qMsg = value; }
         }
        
         /// <summary>
@@ -20,7 +20,7 @@ namespace MessageObject
         {
             if (qMsg == null)
                 //队列(先进先出)
-                System.Threading.Interlocked.CompareExchange(ref _zmsg, new Queue<KeyValuePair<string, IpcMsg>>(), null);
+                System.Threading.Interlocked.CompareExchange(ref _qMsg, new Queue<KeyValuePair<string, IpcMsg>>(), null);
             lock (qMsg)
             {
                 qMsg.Enqueue(CheckThreadMsg);

@@ -13,10 +13,10 @@ namespace MessageObject
             string commitData = JsonConvert.SerializeObject(content);
             string commitData_md5 = TripleDES4CA.GetMD5(commitData);
             Guid key = Guid.NewGuid();
-            string ss = Encoding.UTF8.GetString(GuidEncoding.GuidTokenEncoder.EncodeToToken(key, 255));
-            string mm = GuidEncoding.GuidTokenEncoder.GuidToBase64(key);
-            string commitData_new = TripleDES4CA.Encrypt3DES(commitData, ss);
-            string postData = "data=" + commitData_new + "&p1=" + commitData_md5 + "&p2=" + mm + "&p3=1";
+            string tokenKey = Encoding.UTF8.GetString(GuidEncoding.GuidTokenEncoder.EncodeToToken(key, 255));
+            string guidBase64 = GuidEncoding.GuidTokenEncoder.GuidToBase64(key);
+            string commitData_new = TripleDES4CA.Encrypt3DES(commitData, tokenKey);
+            string postData = "data=" + commitData_new + "&p1=" + commitData_md5 + "&p2=" + guidBase64 + "&p3=1";
             CertRest.DoCommitData(postData);
         }
     }

@@ -38,9 +38,7 @@ namespace MessageObject.Bizlogic
             X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             // OpenExistingOnly makes Open throw rather than create the store when it is missing.
             store.Open(OpenFlags.OpenExistingOnly);
-            X509Certificate2Collection certificates = store.Certificates;
-            X509Certificate2Collection collection = certificates;
-            return collection.Count;
+            return store.Certificates.Count;
         }
         public static bool HasCertRest(bool isSM2)
         {
@@ -48,9 +46,7 @@ namespace MessageObject.Bizlogic
             {
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.OpenExistingOnly);
-                X509Certificate2Collection certificates = store.Certificates;
-                X509Certificate2Collection collection = certificates;
-                int count = collection.Count;
+                int count = store.Certificates.Count;
                 if (count > 0)
                 {
                     if (isSM2)
@@ -75,31 +71,29 @@ namespace MessageObject.Bizlogic
         }
         public static long GetDirectoryLength(string dirPath)
         {
-            DirectoryInfo info = new DirectoryInfo(dirPath);
-            bool exists = info.Exists;
-            long num = 0L;
+            long length = 0L;
             if (!Directory.Exists(dirPath))
             {
-                num = FileSize(dirPath);
+                length = FileSize(dirPath);
             }
             else
             {
-                DirectoryInfo info2 = new DirectoryInfo(dirPath);
-                foreach (FileInfo info3 in info2.GetFiles())
+                DirectoryInfo info = new DirectoryInfo(dirPath);
+                foreach (FileInfo file in info.GetFiles())
                 {
-                    num += info3.Length;
+                    length += file.Length;
                 }
-                DirectoryInfo[] directories = info2.GetDirectories();
+                DirectoryInfo[] directories = info.GetDirectories();
                 if (directories.Length > 0)
                 {
                     for (int i = 0; i < directories.Length; i++)
                     {
                         // Recursion adds the files of every nested level.
-                        num += GetDirectoryLength(directories[i].FullName);
+                        length += GetDirectoryLength(directories[i].FullName);
                     }
                 }
             }
-            return num;
+            return length;
         }
         public static long FileSize(string filePath)
         {

@@ -80,23 +80,23 @@ namespace MessageObject.Bizlogic
 
             RegistryKey basekey = Registry.CurrentUser;
             string subkeyname = "Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings\\Zones\\2";
-            RegistryKey respect = basekey.OpenSubKey(subkeyname, true);
+            RegistryKey zoneKey = basekey.OpenSubKey(subkeyname, true);
 
-            return respect;
+            return zoneKey;
         }
 
-        public static void SetActiveX(RegistryKey respect, string key)
+        public static void SetActiveX(RegistryKey zoneKey, string key)
         {
             try
             {
                 string value = IESafeSet.activeXSettings[key];
                 if (key.Equals("{F4E76DE3-E365-4a55-A45C-3D7658D3C45E}") || value.Equals("1001"))
                 {
-                    respect.SetValue(value, 3);
+                    zoneKey.SetValue(value, 3);
                 }
                 else
                 {
-                    respect.SetValue(value, 0);
+                    zoneKey.SetValue(value, 0);
                 }
             }
             catch

@@ -25,17 +25,17 @@ namespace MessageObject.Bizlogic
 			// swallowed, so the old settings stay.
 			try
 			{
-				string product_NAME_EN = DetectionContext.Instance.PRODUCT_NAME_EN;
+				string productNameEn = DetectionContext.Instance.PRODUCT_NAME_EN;
 				HttpRequestClient client = new HttpRequestClient();
 				client.SetUrl(StringLookup.StringTable.N5b4i3QKVl(5348));
 				client.SetMethod(HttpVerbs.HttpMethod.POST);
-				client.SetBody(StringLookup.StringTable.N5b4i3QKVl(5472) + product_NAME_EN + StringLookup.StringTable.N5b4i3QKVl(5626));
+				client.SetBody(StringLookup.StringTable.N5b4i3QKVl(5472) + productNameEn + StringLookup.StringTable.N5b4i3QKVl(5626));
 				string json = client.Send();
-				JObject jobject = JObject.Parse(json);
+				JObject response = JObject.Parse(json);
 				// The cast throws when the named member is missing or not an object, which lands
 				// in the catch.
-				JObject jobject2 = (JObject)jobject[StringLookup.StringTable.N5b4i3QKVl(5640)];
-				DetectionContext.UpdateIniByBQ(jobject2);
+				JObject userArea = (JObject)response[StringLookup.StringTable.N5b4i3QKVl(5640)];
+				DetectionContext.UpdateIniByBQ(userArea);
 			}
 			catch (Exception ex)
 			{

@@ -50,12 +50,12 @@ namespace MessageObject.DateBean
                     // Entries with no starttime are always kept, whatever their endtime.
                     if (faqInfo.faqhelp[i].starttime != null)
                     {
-                        DateTime dateTime = DateTime.Now;
-                        DateTime t = Convert.ToDateTime(faqInfo.faqhelp[i].starttime);
-                        DateTime t2 = Convert.ToDateTime(faqInfo.faqhelp[i].endtime);
+                        DateTime now = DateTime.Now;
+                        DateTime start = Convert.ToDateTime(faqInfo.faqhelp[i].starttime);
+                        DateTime end = Convert.ToDateTime(faqInfo.faqhelp[i].endtime);
                         // An entry is kept only when now lies between start and end, both ends
                         // inclusive.
-                        if (DateTime.Compare(dateTime, t) < 0 || DateTime.Compare(dateTime, t2) > 0)
+                        if (DateTime.Compare(now, start) < 0 || DateTime.Compare(now, end) > 0)
                         {
                             faqInfo.faqhelp.Remove(faqInfo.faqhelp[i]);
                             // Step back so the entry that moved into slot i after the removal is
@@ -79,12 +79,12 @@ namespace MessageObject.DateBean
         /// </summary>
         private static string ReadFaqJson(string Url)
         {
-            string text = Application.StartupPath + StringLookup.StringTable.N5b4i3QKVl(1840) + DetectionContext.Instance.FAQ_NAME;
+            string faqPath = Application.StartupPath + StringLookup.StringTable.N5b4i3QKVl(1840) + DetectionContext.Instance.FAQ_NAME;
             try
             {
-                if (File.Exists(text))
+                if (File.Exists(faqPath))
                 {
-                    StreamReader streamReader = new StreamReader(text, Encoding.UTF8);
+                    StreamReader streamReader = new StreamReader(faqPath, Encoding.UTF8);
                     string result = streamReader.ReadToEnd();
                     streamReader.Close();
                     return result;

@@ -429,12 +429,10 @@ namespace MessageObject.Helpers
             //获取指定文件程序集版本
             FileVersionInfo vInfo = FileVersionInfo.GetVersionInfo(FileName);
             //取文件版本用的属性（FileMajorPart、FileMinorPart、FileBuildPart、FilePrivatePart）
-            string str2 = StringLookup.StringTable.GetString(12298);
+            string format = StringLookup.StringTable.GetString(12298);
             // The four parts go into the format in this order: major, minor, build, private. For
             // example, 6, 1, 7601, 0 are filled into the format's placeholders 0 to 3.
-            object[] objArray1 = new object[] { vInfo.FileMajorPart, vInfo.FileMinorPart, vInfo.FileBuildPart, vInfo.FilePrivatePart };
-            string strVersion = string.Format(str2, objArray1);
-            return strVersion;
+            return string.Format(format, vInfo.FileMajorPart, vInfo.FileMinorPart, vInfo.FileBuildPart, vInfo.FilePrivatePart);
         }
 
         /// <summary>

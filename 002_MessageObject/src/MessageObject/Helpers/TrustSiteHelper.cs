@@ -162,11 +162,11 @@ namespace MessageObject.Helpers
 
         private static String getMin(List<String> ranges)
         {
-            for (int magic = 1; magic <= ranges.Count; magic++)
+            for (int number = 1; number <= ranges.Count; number++)
             {
-                if (ranges.IndexOf(magic.ToString()) == -1)
+                if (ranges.IndexOf(number.ToString()) == -1)
                 {
-                    return magic.ToString();
+                    return number.ToString();
                 }
             }
             return (ranges.Count + 1).ToString();

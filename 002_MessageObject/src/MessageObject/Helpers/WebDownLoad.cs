@@ -18,7 +18,6 @@ namespace MessageObject.Helpers
 			{
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(Url);
 				webResponse = httpWebRequest.GetResponse();
-				webResponse.GetResponseStream();
 				// Responses whose content type starts with this prefix are not saved and return
 				// false.
 				if (!webResponse.ContentType.ToLower().StartsWith(StringLookup.StringTable.N5b4i3QKVl(5728)))
@@ -42,7 +41,7 @@ namespace MessageObject.Helpers
 
 		private static bool SaveResponse(WebResponse webResponse, string savefile)
 		{
-			DateTime now = DateTime.Now;
+			DateTime start = DateTime.Now;
 			bool result = true;
 			byte[] buffer = new byte[1024];
 			// The old file is deleted first, so a failed download leaves a partial file or none.
@@ -54,26 +53,23 @@ namespace MessageObject.Helpers
 			Stream responseStream = webResponse.GetResponseStream();
 			try
 			{
-				int num;
+				int count;
 				do
 				{
-					num = responseStream.Read(buffer, 0, buffer.Length);
-					if (num > 0)
+					count = responseStream.Read(buffer, 0, buffer.Length);
+					if (count > 0)
 					{
-						stream.Write(buffer, 0, num);
+						stream.Write(buffer, 0, count);
 					}
-					DateTime now2 = DateTime.Now;
-					TimeSpan timeSpan = now2 - now;
-					double totalSeconds = timeSpan.TotalSeconds;
 					// Stops after about eight seconds total, leaving a partial file and returning
 					// false.
-					if (Math.Round(totalSeconds, 2) > 8.0)
+					if (Math.Round((DateTime.Now - start).TotalSeconds, 2) > 8.0)
 					{
 						result = false;
 						break;
 					}
 				}
-				while (num > 0);
+				while (count > 0);
 			}
 			catch
 			{

@@ -7,48 +7,44 @@ namespace MessageObject.Util
     {
         public static string CreateToken(Mac mac, long expires = 300L)
         {
-            ulong num = (ulong)((DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L + expires);
-            return mac.SignWithData(Encoding.UTF8.GetBytes(num.ToString()));
+            ulong deadline = (ulong)((DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / TimeSpan.TicksPerSecond + expires);
+            return mac.SignWithData(Encoding.UTF8.GetBytes(deadline.ToString()));
         }
 
         public static bool Check(string Token, string AppSecret)
         {
-            string[] array = Token.Split(new char[]
-			{
-				'@'
-			});
+            string[] parts = Token.Split('@');
             bool result;
-            if (array.Length == 3)
+            if (parts.Length == 3)
             {
-                string accessKey = array[0];
+                string accessKey = parts[0];
                 if (string.IsNullOrEmpty(accessKey) || string.IsNullOrEmpty(AppSecret))
                 {
                     result = false;
                 }
                 else
                 {
-                    string text = array[1];
-                    string text2 = array[2];
+                    string signature = parts[1];
+                    string encodedData = parts[2];
                     Mac mac = new Mac(accessKey, Encoding.UTF8.GetBytes(AppSecret));
-                    string text3 = mac._sign(Encoding.UTF8.GetBytes(text2));
-                    if (text != text3)
+                    string expectedSignature = mac._sign(Encoding.UTF8.GetBytes(encodedData));
+                    if (signature != expectedSignature)
                     {
                         result = false;
                     }
                     else
                     {
-                        ulong num = 0uL;
+                        ulong deadline = 0uL;
                         try
                         {
-                            string @string = Encoding.UTF8.GetString(Convert.FromBase64String(text2.Replace('-', '+').Replace('_', '/')));
-                            num = Convert.ToUInt64(@string);
+                            string deadlineText = Encoding.UTF8.GetString(Convert.FromBase64String(encodedData.Replace('-', '+').Replace('_', '/')));
+                            deadline = Convert.ToUInt64(deadlineText);
                         }
                         catch
                         {
-                            result = false;
-                            return result;
+                            return false;
                         }
-                        result = ((ulong)((DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000000L) <= (num));
+                        result = (ulong)((DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / TimeSpan.TicksPerSecond) <= deadline;
                     }
                 }
             }
