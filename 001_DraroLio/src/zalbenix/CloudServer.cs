@@ -87,7 +87,7 @@ namespace DraroLio.zalbenix
                     request.Append("<payPwd>").Append(EscapeXml(this.paramSign.Cert.UserPwd)).Append("</payPwd>");
                 }
                 //签名算法选择
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<signType>").Append("SM2").Append("</signType>");
                 }
@@ -113,7 +113,7 @@ namespace DraroLio.zalbenix
             request.Append("<userCert>").Append(this.signature.CertB64).Append("</userCert>");
             if (SystemConfig.SYSTEM_SERVER_TYPE == SystemConfig.SERVER_ORDINARY)
             {
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<signType>").Append("SM2").Append("</signType>");
                 }
@@ -175,7 +175,7 @@ namespace DraroLio.zalbenix
                 request.Append("<password>").Append(EscapeXml(this.paramSign.Cert.UserPwd)).Append("</password>");
                 // This endpoint takes the algorithm as serverType, while the cert and seal
                 // requests use signType. The tag names must match what each endpoint expects.
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<serverType>").Append("SM2").Append("</serverType>");
                 }
@@ -217,7 +217,7 @@ namespace DraroLio.zalbenix
                     request.Append("<payAccount>").Append(EscapeXml(this.paramSign.Cert.Mobile)).Append("</payAccount>");
                     request.Append("<payPwd>").Append(EscapeXml(this.paramSign.Cert.UserPwd)).Append("</payPwd>");
                 }
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<serverType>").Append("SM2").Append("</serverType>");
                 }
@@ -241,7 +241,7 @@ namespace DraroLio.zalbenix
             request.Append("<telephone>").Append(EscapeXml(mobile)).Append("</telephone>");
             if (SystemConfig.SYSTEM_SERVER_TYPE == SystemConfig.SERVER_ORDINARY)
             {
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<serverType>").Append("SM2").Append("</serverType>");
                 }
@@ -270,7 +270,7 @@ namespace DraroLio.zalbenix
             request.Append("</seal>");
             if (SystemConfig.SYSTEM_SERVER_TYPE == SystemConfig.SERVER_ORDINARY)
             {
-                if (DraroLio.tgpdfsign.config.SystemConfig.SYSTEM_SIGN_ALGORITHM == DraroLio.tgpdfsign.config.SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
+                if (SystemConfig.SYSTEM_SIGN_ALGORITHM == SystemConfig.SignatureAlgorithm.SGD_SM3_SM2)
                 {
                     request.Append("<serverType>").Append("SM2").Append("</serverType>");
                 }

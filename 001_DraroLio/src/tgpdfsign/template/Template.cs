@@ -258,11 +258,11 @@ namespace DraroLio.tgpdfsign.template
             PdfReader reader = null;
             PdfStamper stamp = null;
             FileStream fs = null;
-            string module = Environment.GetEnvironmentVariable("TEMP");
+            string tempDir = Environment.GetEnvironmentVariable("TEMP");
             // The second-resolution timestamp keeps names unique only between calls made in
             // different seconds.
             string dtnow = System.DateTime.Now.ToString("yyyyMMddHHmmss");
-            string tempPath = module + "\\tempstampfile" + dtnow + ".pdf";
+            string tempPath = tempDir + "\\tempstampfile" + dtnow + ".pdf";
             try
             {
                 fs = new FileStream(tempPath, FileMode.Create);
@@ -354,7 +354,7 @@ namespace DraroLio.tgpdfsign.template
                     TemplateTable tTable = null;
                     for (int i=0; i < tables.Count; ++i)
                     {
-                        tTable = (TemplateTable)tables[i];
+                        tTable = tables[i];
 
                         if (tTable != null)
                         {

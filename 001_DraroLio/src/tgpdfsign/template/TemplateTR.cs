@@ -152,7 +152,7 @@ namespace DraroLio.tgpdfsign.template
                     Hashtable paramHash = (Hashtable)paramList[j];
                     for (int i = 0; i < tds.Count; ++i)
                     {
-                        td = (TemplateTD)tds[i];
+                        td = tds[i];
                         if (null != td)
                         {
                             // Within a repeated row, cell param paths resolve against that array
@@ -167,7 +167,7 @@ namespace DraroLio.tgpdfsign.template
             {
                 for (int i = 0; i < tds.Count; ++i)
                 {
-                    td = (TemplateTD)tds[i];
+                    td = tds[i];
                     if (null != td)
                     {
                         td.AddTDJSON(pdfTable, curFont, curHAlign, curVAlign, parentBorder, curBgColor, trHash);

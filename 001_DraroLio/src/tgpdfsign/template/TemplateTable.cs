@@ -197,7 +197,7 @@ namespace DraroLio.tgpdfsign.template
             TemplateTR tr = null;
             for (int i = 0; i < trs.Count; ++i)
             {
-                tr = (TemplateTR)trs[i];
+                tr = trs[i];
                 if (tr != null)
                 {
                     tr.AddTRJSON(table, curFont, hAlign, vAlign, border, bgColor, jsonObject);

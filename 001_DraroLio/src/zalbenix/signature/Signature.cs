@@ -168,7 +168,6 @@ namespace DraroLio.zalbenix.signature
         public int LoadByXML(XmlElement parent)
         {
             string text = null;
-            int result;
             try
             {
                 text = XmlUtil.GetElementText(parent, "sid");
@@ -179,25 +178,21 @@ namespace DraroLio.zalbenix.signature
                 text = XmlUtil.GetElementText(parent, "certId");
                 if (string.IsNullOrEmpty(text))
                 {
-                    result = 2;
-                    return result;
+                    return 2;
                 }
                 this.certId = text;
                 text = XmlUtil.GetElementText(parent, "data");
                 if (string.IsNullOrEmpty(text))
                 {
-                    result = 3;
-                    return result;
+                    return 3;
                 }
                 this.sealData = text;
             }
             catch (Exception)
             {
-                result = 9;
-                return result;
+                return 9;
             }
-            result = 0;
-            return result;
+            return 0;
         }
 
         /**

@@ -40,41 +40,41 @@ namespace DraroLio.zalbenix.util
         public static string UrlDecode(string str, Encoding e)
         {
             byte[] bytes = e.GetBytes(str);
-            int num = bytes.Length;
+            int count = bytes.Length;
             int i = 0;
-            int num2 = 0;
-            while (i < num)
+            int decoded = 0;
+            while (i < count)
             {
-                if ((int)bytes[i] != 37)
+                if (bytes[i] != 37)
                 {
-                    bytes[num2] = bytes[i];
+                    bytes[decoded] = bytes[i];
                 }
                 else
                 {
-                    bytes[num2] = (byte)(((int)HttpUtil.StrToInt(bytes[i + 1]) << 4 | (int)HttpUtil.StrToInt(bytes[i + 2])));
+                    bytes[decoded] = (byte)(HttpUtil.StrToInt(bytes[i + 1]) << 4 | HttpUtil.StrToInt(bytes[i + 2]));
                     i += 2;
                 }
-                num2++;
+                decoded++;
                 i++;
             }
-            if (num2 != num)
+            if (decoded != count)
             {
-                bytes[num2] = 0;
+                bytes[decoded] = 0;
             }
-            return e.GetString(bytes, 0, num2);
+            return e.GetString(bytes, 0, decoded);
         }
 
         private static int StrToInt(byte t)
         {
             if (t <= 58)
             {
-                return (int)(t - 48);
+                return t - 48;
             }
             if (t <= 90)
             {
-                return (int)(t - 65 + 10);
+                return t - 65 + 10;
             }
-            return (int)(t - 97 + 10);
+            return t - 97 + 10;
         }
 
         public static string UrlEncode(string str, Encoding e)
