@@ -231,24 +231,22 @@ namespace MessageObject.Helpers
                 }
             }
 
-            Microsoft.Win32.RegistryKey lk2 = Microsoft.Win32.Registry.LocalMachine;
-            subMk = lk2.OpenSubKey(StringLookup.StringTable.GetString(10276));
+            subMk = lk.OpenSubKey(StringLookup.StringTable.GetString(10276));
             if (subMk != null)
             {
                 if (System.IO.File.Exists((subMk.GetValue(StringLookup.StringTable.GetString(10230)) == null ? "" : subMk.GetValue(StringLookup.StringTable.GetString(10230)) + StringLookup.StringTable.GetString(10242))))
                 {
-                    Microsoft.Win32.RegistryKey rk = lk2.OpenSubKey(StringLookup.StringTable.GetString(11208));
+                    Microsoft.Win32.RegistryKey rk = lk.OpenSubKey(StringLookup.StringTable.GetString(11208));
                     if (rk != null) { return true; }
                 }
             }
 
-            Microsoft.Win32.RegistryKey lk3 = Microsoft.Win32.Registry.LocalMachine;
-            subMk = lk3.OpenSubKey(StringLookup.StringTable.GetString(10600));
+            subMk = lk.OpenSubKey(StringLookup.StringTable.GetString(10600));
             if (subMk != null)
             {
                 if (System.IO.File.Exists((subMk.GetValue(StringLookup.StringTable.GetString(10230)) == null ? "" : subMk.GetValue(StringLookup.StringTable.GetString(10230)) + StringLookup.StringTable.GetString(10242))))
                 {
-                    Microsoft.Win32.RegistryKey rk = lk3.OpenSubKey(StringLookup.StringTable.GetString(11208));
+                    Microsoft.Win32.RegistryKey rk = lk.OpenSubKey(StringLookup.StringTable.GetString(11208));
                     if (rk != null)
                     {
                         return true;
