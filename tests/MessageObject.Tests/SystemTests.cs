@@ -102,6 +102,11 @@ public class SystemTests : LibraryTest
         File.Copy("/bin/sleep", sleeper);
         Process.Start("chmod", "+x " + sleeper).WaitForExit();
         Process process = Process.Start(sleeper, "30");
+        // Under Mono the child may not carry its new name until its exec is done.
+        for (int i = 0; i < 50 && ProcessState.CheckEXE("MO-TEST-SLEEP"); i++)
+        {
+            System.Threading.Thread.Sleep(100);
+        }
 
         Assert.False(ProcessState.CheckEXE("MO-TEST-SLEEP"));
         ProcessState.KillProce("mo-test-sleeper");
