@@ -37,17 +37,8 @@ namespace DraroLio.tgpdfsign.template
         /// </summary>
         public Font GetFont()
         {
-            Font reuslt = null;
-            try
-            {
-                BaseFont bf = BaseFont.CreateFont("C:/Windows/Fonts/simsun.ttc,1", BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
-                reuslt = new Font(bf, size, style);
-            }
-            catch (System.Exception e)
-            {
-                throw;
-            }
-            return reuslt;
+            BaseFont bf = BaseFont.CreateFont("C:/Windows/Fonts/simsun.ttc,1", BaseFont.IDENTITY_H, BaseFont.EMBEDDED);
+            return new Font(bf, size, style);
         }
     }
 }
