@@ -69,23 +69,21 @@ public abstract class LibraryTest : IDisposable
         listener.Start();
         request = System.Threading.Tasks.Task.Run(() =>
         {
-            HttpListenerContext context = listener.GetContext();
-            for (int i = 1; i < times; i++)
+            string last = null;
+            for (int i = 0; i < times; i++)
             {
+                HttpListenerContext context = listener.GetContext();
+                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
                 context.Response.StatusCode = status;
                 context.Response.ContentType = contentType;
-                context.Response.Close(bytes, false);
-                context = listener.GetContext();
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.KeepAlive = false;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+                last = context.Request.HttpMethod + " " + context.Request.ContentType + " " + body;
             }
-            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            context.Response.StatusCode = status;
-            context.Response.ContentType = contentType;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.KeepAlive = false;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
             listener.Stop();
-            return context.Request.HttpMethod + " " + context.Request.ContentType + " " + body;
+            return last;
         });
         return url;
     }
